@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using Agilent.N9340B.UserLib;
 
 namespace Agilent.N9340B.STK
@@ -26,13 +27,6 @@ namespace Agilent.N9340B.STK
         public UInt32 _AVGConut;	   //在求平均值时使用
     }
 
-    public class cDeviceInfo
-    {
-        public string _ModuleStr;
-        public string _VerStr;
-        public int _Version;
-        public bool _PSDEnable;
-    }
     /*************************************
      Spectrum Analyzer各种运行参数对活
      *************************************/
@@ -370,6 +364,240 @@ namespace Agilent.N9340B.STK
         public float R_FTASKOffWidthMin;
         public float R_FTASKOffWidthAve;
         public float R_FTYScaleDiv;
+    }
+
+    /*************************************
+     Marker data and flags
+     *************************************/
+    public class cMarkerData
+    {
+        public ushort _MakerX;              //point index 0..460
+        public ushort _MakerY;              //screen Y 0..350
+        public double _MakerXValue;
+        public double _MakerYValue;
+        public double _MakerYValuedBm;
+        public ushort _DeltaX;
+        public ushort _DeltaY;
+        public double _DeltaXValue;
+        public double _DeltaYValue;
+        public double _DeltaYValuedBm;
+        public double _DeltaXValueSet;
+        public double _DeltaYValueSet;
+    }
+
+    public class cMarkerPara
+    {
+        public byte _flag_MarkerOn;         //1 = on
+        public byte _flag_DeltaOn;          //1 = delta
+        public byte _flag_Mode;             //0 = normal, 1 = freq count, 2 = noise
+        public byte _flag_Trace;            //trace index 0..3
+    }
+
+    public class cMonitorGraphPara
+    {
+        public bool[] _TraceVisible = new bool[4];
+        public bool[] _MarkerVisible = new bool[6];
+        public bool[] _LableSpecialflag = new bool[53];
+        public bool[] _LableVisible = new bool[53];
+        public int _ActiveTrace;
+    }
+
+    /*************************************
+     Measurement parameters
+     *************************************/
+    public class cOBWPara
+    {
+        public ushort x1;
+        public ushort x2;
+        public byte method;                 //0 = percent, else dBc
+        public float percent;
+        public float dbc;
+        public ushort key;
+        public double bw;
+        public double bcentroid;
+    }
+
+    public class cFSMPara
+    {
+        public byte limitSwitch;
+        public byte limitBeep;
+        public double upperLimit;
+        public ushort upperLimity;
+        public double upperLimitOld;
+        public ushort upperLimitOldy;
+        public double lowerLimit;
+        public ushort lowerLimity;
+        public double lowerLimitOld;
+        public ushort lowerLimitOldy;
+        public ushort antennaPoint;
+        public double antStartFreq;
+        public double antStopFreq;
+        public byte[] antFileName;
+        public byte[] antFilePath;
+    }
+
+    public class cSEMOffsetPara
+    {
+        public byte startFreqFlag;
+        public byte swpTimeFlag;
+        public byte rbwFlag;
+        public byte absStopFlag;
+        public byte relStopFlag;
+        public byte failMask;
+        public byte failPassLower;
+        public byte failPassUpper;
+        public ushort measBw;
+        public double startFreq;
+        public double stopFreq;
+        public double swpTime;
+        public double rbw;
+        public float totalPwrLower;
+        public float totalPwrUpper;
+        public float absStart;
+        public float absStop;
+        public float relStart;
+        public float relStop;
+        public double peakFreqLower;
+        public double peakFreqUpper;
+    }
+
+    public class cSEMPara
+    {
+        public byte avgFlag;
+        public byte swpTimeFlag;
+        public byte rbwFlag;
+        public byte totalPwrFlag;
+        public byte measType;
+        public ushort avgNum;
+        public double chanCf;
+        public double intBw;
+        public double spanBw;
+        public double sweTime;
+        public double rbw;
+        public float totalPwr;
+        public ushort key;
+        public cSEMOffsetPara[] offset = new cSEMOffsetPara[(int)eOffBand.TOTAL];
+
+        public cSEMPara()
+        {
+            for (int i = 0; i < offset.Length; i++)
+                offset[i] = new cSEMOffsetPara();
+        }
+    }
+
+    public class cPowPara
+    {
+        public float RefCalFac;
+        public float Top;
+        public float Bottom;
+        public double Frequency;
+        public float UpperLimit;
+        public float LowerLimit;
+        public float Rel;
+        public float Offset;
+        public ushort AutoZeroFlag, AutoCalFlag, DispAutoRangeFlag, PowerAutoRangeFlag, PowerRangeFlag;
+        public ushort LimitFlag, LimitFailFlag, LimitBeepFlag, RelFlag, OffsetFlag, AverageFlag;
+        public ushort AutoAvgCntFlag, StepDetectFlag, ConnectFlag, Resolution, AvgCnt, LimitFailCnt;
+        public ushort DisplayMode, EditingType, ZeroTypeFlag;
+        public double MeasInterval;
+    }
+
+    public class cN9340LimPara
+    {
+        public const int _POINT_NUM = 461;
+
+        public double StartF;               //MHz
+        public double StopF;                //MHz
+        public double RefLev;
+        public double Offset;
+        public byte ScaleType;              //0 = log, 1 = lin
+        public int ScaleDiv;                //1, 2, 5, 10
+        public EDATAUNIT DataUnit;
+        public EDATAUNIT DefDataUnit;
+        public byte XType;                  //0 = freq, 1 = time
+        public byte XMode;                  //0 = fixed, 1 = relative
+        public MSKPoint[] MSKPoints = new MSKPoint[_POINT_NUM];     //display points
+        public ArrayList MSKPointList = new ArrayList();            //edit points
+
+        public cN9340LimPara()
+        {
+            for (int i = 0; i < _POINT_NUM; i++)
+                MSKPoints[i] = new MSKPoint();
+        }
+    }
+
+    /*************************************
+     Spectrogram
+     *************************************/
+    public class cSPEMeasPara
+    {
+        public double startFreq;
+        public double stopFreq;
+        public double freqSpan;
+    }
+
+    public class cSPEFramePara
+    {
+        public double measTime;             //s since start
+        public cSPEMeasPara measPara = new cSPEMeasPara();
+        public cTime absTime = new cTime();
+        public float[] measValue = new float[cTraceDatas._DATA_NUM];
+    }
+
+    public class cSPEPara
+    {
+        public byte runningLFlag;           //0 = RUN, 1 = PAUSE
+        public byte UGIntervalFlag;
+        public double UGInterval;
+        public ushort frameSkip;
+        public byte paletteType;
+        public byte detectorType;           //0 Normal, 1 Average, 2 Pos Peak, 3 Sample, 4 Neg Peak
+        public byte averageFlag;
+        public ushort averageNum;
+        public ushort averageCount;
+        public int frameCount;
+        public ArrayList frame = new ArrayList();
+
+        /// <summary>
+        /// Copies the settings; the new frame list holds the same frame objects.
+        /// </summary>
+        public cSPEPara Clone()
+        {
+            cSPEPara tPara = (cSPEPara)MemberwiseClone();
+            tPara.frame = new ArrayList(frame);
+            return tPara;
+        }
+    }
+
+    public class cSPEMarker
+    {
+        public byte stateFlag;              //1 = on
+        public int frameNum;
+        public double freq;
+        public int xindex;
+        public float value;
+        public double time;
+        public cTime absTime;
+        public cSPEFramePara pointFrame = new cSPEFramePara();
+    }
+
+    public class cSPESaveFilePara
+    {
+        public bool autoSaveFlag;
+        public eSaveType autoSaveType;
+        public string filePath;
+        public string fileName;
+        public int frameNum;
+        public cTimeSpan timeSpan = new cTimeSpan();
+        public DateTime timePoint;
+    }
+
+    /// <summary>
+    /// Application-wide values.
+    /// </summary>
+    public class cSystem
+    {
+        public static string _ApplicatinPath;   //application folder, no trailing separator
     }
     #endregion
     #endregion

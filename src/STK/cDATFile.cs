@@ -604,7 +604,7 @@ namespace Agilent.N9340B.STK
                 _TrcPara[n]._TraceDte = tBR.ReadByte();
                 _TrcPara[n]._TraceDteflag = tBR.ReadByte();
                 _TrcPara[n]._TraceVideoAvgValue = tBR.ReadUInt16();
-                _Traces[n]._AVGConut = (int)tBR.ReadUInt16();
+                _Traces[n]._AVGConut = (uint)tBR.ReadUInt16();
                 _TrcPara[n]._TraceAvgflag= tBR.ReadByte();
                 tBR.BaseStream.Position += 1;
             }
@@ -1042,7 +1042,7 @@ namespace Agilent.N9340B.STK
             tDT.Rows[tIndex][0] = "Ref Level";
             // The reference level passes through ReturnPSDValue, so it matches the unit used for
             // the trace values.
-            tDT.Rows[tIndex][1] = _SpePara.ReturnPSDValue(_SpePara.RefLeveldBm).ToString("0.00");
+            tDT.Rows[tIndex][1] = _SpePara.ReturnPSDValue(_SpePara.RefLevel).ToString("0.00");
             tDT.Rows[tIndex][2] = "Ref Offset";
             tDT.Rows[tIndex][3] = _SpePara.RefOffset.ToString();
             tDT.Rows[tIndex][4] = "Center Freq.";

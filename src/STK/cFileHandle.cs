@@ -5,8 +5,6 @@ using System.Text;
 using System.IO;
 using System.Drawing;
 using System.Drawing.Printing;
-using Agilent.N9340B.CMD;
-using Agilent.N9340B.IERROR;
 using Agilent.N9340B.STK;
 using Agilent.N9340B.UserLib;
 
@@ -286,10 +284,10 @@ namespace Agilent.N9340B.STK
 						break;
 				}
 				
-				// In a JPG the 7 date bytes sit 26 bytes before the end of the file.
+				// In a JPG the 7 date bytes sit 28 bytes before the end of the file.
 				if(eFileType.JPG==tFILType)
 				{
-					tBR.BaseStream.Position=tBR.BaseStream.Length-10-9-7;
+					tBR.BaseStream.Position=tBR.BaseStream.Length-2-10-9-7;
 				}
 				else
 				{
@@ -655,7 +653,7 @@ namespace Agilent.N9340B.STK
 			tPageLayout._PageHeader._flag_Visible=true;
 			tPageLayout._PageHeader._flag_Logo=true;
 			tPageLayout._PageHeader._flag_Text=true;
-			tPageLayout._PageHeader._LogoPath=cSystem._ApplicatinPath+"\\LOGO\\Keysight.jpg";
+			tPageLayout._PageHeader._LogoPath=Path.Combine(cSystem._ApplicatinPath,"LOGO","Keysight.jpg");
 			tPageLayout._PageHeader._Text="N9340 PC Software";
 
 			tPageLayout._PageHeader._Rect=new Rectangle();
@@ -914,7 +912,7 @@ namespace Agilent.N9340B.STK
 						foreach(string Name in tODlg.FileNames)
 						{
 							//get path
-							string[] tNames=Name.Split('\\','.');
+							string[] tNames=Name.Split('\\','/','.');
 							// The element before the last split piece is the file name without its
 							// extension. For example, "C:\a\T1.DAT" gives "T1".
 							string tCSVName=tNames[tNames.Length-2];
@@ -1141,8 +1139,8 @@ namespace Agilent.N9340B.STK
 				tSpeBW.Write(tSpectrogram.UGIntervalFlag);
 				tSpeBW.Write(tSpectrogram.UGInterval);
 				tSpeBW.Write(tSpectrogram.frameSkip);
-				tSpeBW.Write((int)tSpectrogram.paletteType);
-				tSpeBW.Write((int)tSpectrogram.detectorType);
+				tSpeBW.Write((byte)tSpectrogram.paletteType);
+				tSpeBW.Write((byte)tSpectrogram.detectorType);
 				tSpeBW.Write(tSpectrogram.averageFlag);
 				tSpeBW.Write(tSpectrogram.averageNum);
 				tSpeBW.Write(tSpectrogram.averageCount);
@@ -1242,7 +1240,7 @@ namespace Agilent.N9340B.STK
 				{
 					foreach(string Name in tODlg.FileNames)
 					{
-						string[] tNames=Name.Split('\\','.');
+						string[] tNames=Name.Split('\\','/','.');
 						string tSaveFileName=tNames[tNames.Length-2];
 						// The output keeps the source name with a .LIM extension. An existing file
 						// of that name in the output folder is handled by writeN9340Lim.
@@ -1289,7 +1287,7 @@ namespace Agilent.N9340B.STK
 					int num=0;
 					foreach(string Name in tODlg.FileNames)
 					{
-						string[] tNames=Name.Split('\\','.');
+						string[] tNames=Name.Split('\\','/','.');
 						string tSaveFileName=tNames[tNames.Length-2];
 						string tSavePath=tFDlg.SelectedPath+"\\"+tSaveFileName+".LIM";
 						//判断限制线是否合法

@@ -1097,7 +1097,7 @@ namespace Agilent.N9340B.STK
         private void getColorTable(ePaletteType tPaletteType)
         {
             int i;
-            if (tPaletteType == ePaletteType.ColorPalette)//Color is chosen
+            if (tPaletteType == ePaletteType.Color)//Color is chosen
             {
                 // The colour palette runs in bands of 10 and 20 steps of 12.8 per channel. Entry 0
                 // is (128,0,0) and entry 9 is about (243,0,0); the bands then move through yellow,

@@ -110,6 +110,28 @@ using System;
            SpecMonitor//----------------4
        }
 
+       public enum eTraceModes
+       {
+           CLEARWRITE = 0,
+           MAXHOLD = 1,
+           MINHOLD = 2,
+           VIEW = 3,
+           BLANK = 4
+       }
+
+       public enum eOffBand
+       {
+           A, B, C, D, E,
+           TOTAL = 5
+       }
+
+       public enum DEFSCPICODE_INSTRUMENT
+       {
+           DEFSCPICODE_BASIC = 1,
+           DEFSCPICODE_TRACE = 2,
+           DEFSCPICODE_TRACEDATA = 3
+       }
+
        public struct sPrintPageSetting
        {
            public System.Drawing.Rectangle _PageRect;
