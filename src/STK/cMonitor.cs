@@ -1783,7 +1783,7 @@ namespace Agilent.N9340B.STK
             // the lock until the thread has fully stopped.
             Monitor.Enter(tMonitorThread);
             _ThreadComm.Abort();
-            while (ThreadState.Stopped != _ThreadComm.ThreadState)
+            while (_ThreadComm.IsAlive)
             {
                 Thread.Sleep(10);
             }

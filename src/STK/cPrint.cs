@@ -303,7 +303,7 @@ namespace Agilent.N9340B.STK
             N9340B.UserLib.CWINFROMPRINT PrintDialog = new N9340B.UserLib.CWINFROMPRINT(_PrintDoc);
             PrintDialog.OnPrintPage += new N9340B.UserLib.PrintPageDelegate(PrintPageEventHandler);
             PrintDialog.ShowPrintDialog();
-            PrintDialog.OnPrintPage += new N9340B.UserLib.PrintPageDelegate(PrintPageEventHandler);          
+            PrintDialog.OnPrintPage -= new N9340B.UserLib.PrintPageDelegate(PrintPageEventHandler);          
         }
         /// <summary>
         /// Call this before each print or preview so numbering restarts at 1, the print time is

@@ -480,11 +480,10 @@ namespace Agilent.N9340B.STK
                 }
                 _Labels[26].Specialflag = true;
             }
-            // In manual mode SwpTime is scaled by 0.001 before display, while auto mode uses it as
-            // is; both are shown in seconds.
+            // SwpTime is in seconds in both manual and auto mode, as on screen.
             if (1 == _SpePara.flag_SwpTime)
             {
-                _Labels[38].Text = "#SwpTime:" + CDATACOVER.DataLevel((_SpePara.SwpTime * 0.001)) + "s";
+                _Labels[38].Text = "#SwpTime:" + CDATACOVER.DataLevel((_SpePara.SwpTime * 1.0)) + "s";
             }
             else
             {

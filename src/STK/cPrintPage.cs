@@ -225,7 +225,7 @@ namespace Agilent.N9340B.STK
             }
             catch
             {
-                this._PageLayout._PageHeader._LogoPath = cSystem._ApplicatinPath + @"\LOGO\Keysight.jpg";
+                this._PageLayout._PageHeader._LogoPath = System.IO.Path.Combine(cSystem._ApplicatinPath, "LOGO", "Keysight.jpg");
                 this._PageLayout._PageHeader._LogoIMG = Image.FromFile(this._PageLayout._PageHeader._LogoPath);
             }
             this._PageLayout._PageHeader._LogoRect.Height = this._PageLayout._PageHeader._Rect.Height - 4;

@@ -1905,7 +1905,7 @@ namespace Agilent.N9340B.STK
             // then confirms the thread has ended before the lock is released.
             Monitor.Enter(tMonitorThreadComm);
             _ThreadComm.Abort();
-            while (ThreadState.Stopped != _ThreadComm.ThreadState)
+            while (_ThreadComm.IsAlive)
             {
                 Thread.Sleep(10);
             }
