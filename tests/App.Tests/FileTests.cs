@@ -96,9 +96,14 @@ namespace App.Tests
                 if (tName != null)
                 {
                     tName.Text = tAnswer;
-                    tAnswer = tControls.OfType<Button>().First(b => b.Text.Contains("Open") || b.Text.Contains("Save")).Text;
+                    tAnswer = tControls.OfType<Button>().Where(b => b.Text.Contains("Open") || b.Text.Contains("Save")).Select(b => b.Text).FirstOrDefault();
                 }
-                tControls.OfType<Button>().First(b => b.Text == tAnswer || b.Text.Replace("&", "") == tAnswer).PerformClick();
+                // Clicked after this tick returns, so a box the click opens gets its own tick.
+                Button tButton = tControls.OfType<Button>().FirstOrDefault(b => b.Text == tAnswer || b.Text.Replace("&", "") == tAnswer);
+                if (tButton == null)
+                    tDlg.Close();
+                else
+                    tDlg.BeginInvoke((MethodInvoker)tButton.PerformClick);
             };
             tTimer.Start();
             try

@@ -24,8 +24,8 @@ namespace App.Tests
 
         static PrintTests()
         {
-            if (cSystem._ApplicatinPath == null)
-                cSystem._ApplicatinPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
+            // As the main window sets it: the folder of App.exe, which holds LOGO.
+            cSystem._ApplicatinPath = Path.GetDirectoryName(typeof(cPrint).Assembly.Location);
         }
 
         private static sPrintPageLayout Layout(ePrintGrid tGrid)

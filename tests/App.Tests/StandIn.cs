@@ -26,11 +26,11 @@ namespace App.Tests
         /// <summary>Options as the stand-in takes them, e.g. ("--model", "X"), ("--files", dir).</summary>
         public static StandIn Start(params string[] args)
         {
-            string tDir = AppDomain.CurrentDomain.BaseDirectory;
+            DirectoryInfo tDir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             string tExe = null;
-            while (tDir != null && !File.Exists(tExe = Path.Combine(tDir, "stubs", "out", "instrument", "instrument.exe")))
+            while (tDir != null && !File.Exists(tExe = Path.Combine(tDir.FullName, "stubs", "out", "instrument", "instrument.exe")))
             {
-                tDir = Path.GetDirectoryName(tDir.TrimEnd(Path.DirectorySeparatorChar));
+                tDir = tDir.Parent;
             }
             if (tDir == null)
             {
