@@ -11,7 +11,8 @@
  *                                   [--upgrade-file <path>]
  *   <port>          TCP port on 127.0.0.1; 0 picks a free one. The first stdout line is
  *                   "LISTENING <port>" once it accepts connections.
- *   --model         model field of *IDN? (default N9340B); another one tries the out-of-series path.
+ *   --model         model field of *IDN? (default: the model the program accepts); another one tries
+ *                   the out-of-series path.
  *   --mode          instrument mode that INST? reports at start (default SA).
  *   --files         folder whose files :MMEMory:CATalog? lists and :MMEMory:DATA? sends.
  *   --upgrade-file  where the bytes of a received :SYSTem:FIRMware:UPGRade block are written.

@@ -80,7 +80,7 @@ namespace App.Tests
         [Fact]
         public void ModelOutsideSeriesIsRefused()
         {
-            using (StandIn s = StandIn.Start("--model", "N9320B"))
+            using (StandIn s = StandIn.Start("--model", "X1000A"))
             {
                 cDlgInstrumentList tDlg = new cDlgInstrumentList();
                 Assert.Equal("This instrument is not in N9340 Series!", Click(() => tDlg.ShowDialog()));
