@@ -9,7 +9,7 @@ namespace Agilent.N9340B.STK
 	/// <summary>
 	/// Antenna factor editor (.ANT): rows of frequency (Hz) and factor (dB). The body is a UInt16
 	/// row count at 0x100, then each row as two doubles; the common header and the checksum wrap
-	/// it.
+	/// it. cFrmSTDEdit edits its rows the same way.
 	/// </summary>
 	public class cFrmAntEdit : System.Windows.Forms.Form
 	{
@@ -19,6 +19,9 @@ namespace Agilent.N9340B.STK
 		private System.Windows.Forms.DataGridViewTextBoxColumn Column2;
 
 		private string _FilePath;
+		private string _Title;
+		private string _Filter;
+		private eFileType _FileType;
 
 		protected override void Dispose( bool disposing )
 		{
@@ -88,8 +91,19 @@ namespace Agilent.N9340B.STK
 		/// An empty path and time open a new, unsaved file.
 		/// </summary>
 		public cFrmAntEdit(Form tMDIForm, string tFilePath, string tSaveTime)
+			: this(tMDIForm, tFilePath, tSaveTime, "Antenna Edit - ", "Frequency (Hz)", "Factor (dB)", "Antenna Files (*.ANT)|*.ANT", eFileType.ANT)
+		{
+		}
+
+		protected cFrmAntEdit(Form tMDIForm, string tFilePath, string tSaveTime, string tTitle, string tColumn1, string tColumn2, string tFilter, eFileType tFileType)
 		{
 			InitializeComponent();
+
+			_Title = tTitle;
+			_Filter = tFilter;
+			_FileType = tFileType;
+			Column1.HeaderText = tColumn1;
+			Column2.HeaderText = tColumn2;
 
 			if (tMDIForm != null)
 			{
@@ -108,7 +122,7 @@ namespace Agilent.N9340B.STK
 		/// </summary>
 		private void SetTitle(string tSaveTime)
 		{
-			Text = "Antenna Edit - " + ("" == _FilePath ? "Untitled" : Path.GetFileName(_FilePath)) + ("" == tSaveTime ? "" : "  " + tSaveTime);
+			Text = _Title + ("" == _FilePath ? "Untitled" : Path.GetFileName(_FilePath)) + ("" == tSaveTime ? "" : "  " + tSaveTime);
 		}
 
 		private void ReadFile()
@@ -146,7 +160,7 @@ namespace Agilent.N9340B.STK
 		public void SaveAs()
 		{
 			SaveFileDialog tSDlg = new SaveFileDialog();
-			tSDlg.Filter = "Antenna Files (*.ANT)|*.ANT";
+			tSDlg.Filter = _Filter;
 			tSDlg.RestoreDirectory = true;
 			if (DialogResult.OK == tSDlg.ShowDialog())
 			{
@@ -205,7 +219,7 @@ namespace Agilent.N9340B.STK
 				{
 					cFileHandle.WriteSaveDate(tBW);
 					cFileHandle.WriteSign(tBW);
-					cFileHandle.WriteFileMark(tBW, eFileType.ANT);
+					cFileHandle.WriteFileMark(tBW, _FileType);
 					tBW.BaseStream.Position = 0x100;
 					tBW.Write((UInt16)tRows.Count);
 					foreach (double[] tRow in tRows)

@@ -368,9 +368,23 @@ namespace Agilent.N9340B.STK
         }
 
         /// <summary>
+        /// Prints or previews what a window's monitor has handed to _Print._PrtSpectrum.
+        /// </summary>
+        public static void PrintMonitor(string tDocName, bool tPreview)
+        {
+            _Print.GetMarkerInf();
+            _Print.AdjustPageSetting();
+            _Print.AccountPageNum();
+            if (tPreview)
+                _Print.ShowPrintPreviewDialog(tDocName);
+            else
+                _Print.ShowPrintDialog();
+        }
+
+        /// <summary>
         /// Prints or previews the active monitor or viewer window.
         /// </summary>
-        private void PrintGraph(bool tPreview)
+        private void PrintActiveWindow(bool tPreview)
         {
             Form tChild = ActiveMdiChild;
             if (tChild is cFrmMonitor)
@@ -471,12 +485,12 @@ namespace Agilent.N9340B.STK
 
         private void printPreviewToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            PrintGraph(true);
+            PrintActiveWindow(true);
         }
 
         private void printToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            PrintGraph(false);
+            PrintActiveWindow(false);
         }
 
         private void exitToolStripMenuItem_Click(object sender, EventArgs e)

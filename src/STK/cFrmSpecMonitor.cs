@@ -420,7 +420,7 @@ namespace Agilent.N9340B.STK
             _SpecMonitor.PaletteType = _PaletteType;
         }
 
-        public void ExportCSV()
+        private void ExportCSV()
         {
             // The comm lock keeps the frame list still while it is written.
             bool tLocked = _SpecMonitor.TryMonitorComm();
@@ -434,17 +434,7 @@ namespace Agilent.N9340B.STK
         public void PrintGraph(bool preview)
         {
             _SpecMonitor.Print(ref cFrmMain._Print._PrtSpectrum);
-            cFrmMain._Print.GetMarkerInf();
-            cFrmMain._Print.AdjustPageSetting();
-            cFrmMain._Print.AccountPageNum();
-            if (preview)
-            {
-                cFrmMain._Print.ShowPrintPreviewDialog(Text);
-            }
-            else
-            {
-                cFrmMain._Print.ShowPrintDialog();
-            }
+            cFrmMain.PrintMonitor(Text, preview);
         }
 
         private void SetDisplayRect()

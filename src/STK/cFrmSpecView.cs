@@ -199,25 +199,10 @@ namespace Agilent.N9340B.STK
 			comboInterval.SelectedIndex = 2;
 		}
 
-		public void ExportCSV()
-		{
-			_Monitor.ExportDateCSV();
-		}
-
 		public void PrintGraph(bool preview)
 		{
 			_Monitor.Print(ref cFrmMain._Print._PrtSpectrum);
-			cFrmMain._Print.GetMarkerInf();
-			cFrmMain._Print.AdjustPageSetting();
-			cFrmMain._Print.AccountPageNum();
-			if (preview)
-			{
-				cFrmMain._Print.ShowPrintPreviewDialog(Text);
-			}
-			else
-			{
-				cFrmMain._Print.ShowPrintDialog();
-			}
+			cFrmMain.PrintMonitor(Text, preview);
 		}
 
 		private void SetDisplayRect()
@@ -350,7 +335,7 @@ namespace Agilent.N9340B.STK
 
 		private void buttonExportCSV_Click(object sender, EventArgs e)
 		{
-			ExportCSV();
+			_Monitor.ExportDateCSV();
 		}
 
 		private void buttonPrint_Click(object sender, EventArgs e)

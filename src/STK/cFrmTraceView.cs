@@ -183,25 +183,10 @@ namespace Agilent.N9340B.STK
 			_Monitor.GraphGrid = eMonitorGrid.FixedSingle;
 		}
 
-		public void ExportCSV()
-		{
-			_Monitor.ExportDateCSV();
-		}
-
 		public void PrintGraph(bool preview)
 		{
 			_Monitor.Print(ref cFrmMain._Print._PrtSpectrum);
-			cFrmMain._Print.GetMarkerInf();
-			cFrmMain._Print.AdjustPageSetting();
-			cFrmMain._Print.AccountPageNum();
-			if (preview)
-			{
-				cFrmMain._Print.ShowPrintPreviewDialog(Text);
-			}
-			else
-			{
-				cFrmMain._Print.ShowPrintDialog();
-			}
+			cFrmMain.PrintMonitor(Text, preview);
 		}
 
 		/// <summary>
@@ -287,7 +272,7 @@ namespace Agilent.N9340B.STK
 
 		private void menuExportCSV_Click(object sender, EventArgs e)
 		{
-			ExportCSV();
+			_Monitor.ExportDateCSV();
 		}
 
 		private void menuPrint_Click(object sender, EventArgs e)

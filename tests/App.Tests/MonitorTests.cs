@@ -101,7 +101,7 @@ namespace App.Tests
                     object tSave = Field(f, "owner");
                     ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Hidden).GetValue(tSave)).Text = tPath;
                     ((Button)typeof(FileDialog).GetField("openSaveButton", Hidden).GetValue(tSave)).PerformClick();
-                }, tFrm.ExportCSV);
+                }, () => Menu(tFrm, "&Export CSV"));
                 tFrm.Close();
                 Assert.False(cInstrument.SearchIST(s.Resource));
             }
