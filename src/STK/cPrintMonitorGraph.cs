@@ -483,11 +483,11 @@ namespace Agilent.N9340B.STK
             // SwpTime is in seconds in both manual and auto mode, as on screen.
             if (1 == _SpePara.flag_SwpTime)
             {
-                _Labels[38].Text = "#SwpTime:" + CDATACOVER.DataLevel((_SpePara.SwpTime * 1.0)) + "s";
+                _Labels[38].Text = "#SwpTime:" + CDATACOVER.DataLevel(_SpePara.SwpTime) + "s";
             }
             else
             {
-                _Labels[38].Text = "SwpTime:" + CDATACOVER.DataLevel((_SpePara.SwpTime * 1.0)) + "s";
+                _Labels[38].Text = "SwpTime:" + CDATACOVER.DataLevel(_SpePara.SwpTime) + "s";
             }
 
             _Labels[39].Text = "Start:" + _SpePara.StartFreq.ToString("0") + "Hz";
