@@ -13,8 +13,9 @@ namespace Agilent.N9340B.STK
         private System.Windows.Forms.ComboBox comboBox1;
         private System.Windows.Forms.Button button1;
 
-        private cInstrumentPara _SpePara;
         private CARRAYQUEUE _SCPIQueue;
+        private double _Value;
+        private string _Command;
 
         protected override void Dispose(bool disposing)
         {
@@ -96,22 +97,32 @@ namespace Agilent.N9340B.STK
         #endregion
 
         public cDlgSetCenterFreq(CARRAYQUEUE tSCPIQueue, cInstrumentPara tSpePara)
+            : this(tSCPIQueue, tSpePara.CenterFreq, "Center Freq", ":FREQuency:CENTer")
+        {
+        }
+
+        /// <summary>
+        /// The other frequency dialogs: tValue (Hz) is shown, tCommand takes the new value.
+        /// </summary>
+        protected cDlgSetCenterFreq(CARRAYQUEUE tSCPIQueue, double tValue, string tTitle, string tCommand)
         {
             InitializeComponent();
 
-            _SpePara = tSpePara;
             _SCPIQueue = tSCPIQueue;
+            _Value = tValue;
+            _Command = tCommand;
+            Text = tTitle;
         }
 
         private void cDlgSetCenterFreq_Load(object sender, EventArgs e)
         {
-            cDlgSetValue.ShowValue(_SpePara.CenterFreq, textBox1, comboBox1);
+            cDlgSetValue.ShowValue(_Value, textBox1, comboBox1);
         }
 
         private void button1_Click(object sender, EventArgs e)
         {
             // A value that is not a number queues nothing and keeps the dialog open.
-            if (cDlgSetValue.Insert(_SCPIQueue, ":FREQuency:CENTer", null, textBox1, comboBox1))
+            if (cDlgSetValue.Insert(_SCPIQueue, _Command, null, textBox1, comboBox1))
             {
                 Close();
             }

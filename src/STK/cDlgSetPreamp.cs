@@ -12,8 +12,10 @@ namespace Agilent.N9340B.STK
         private System.Windows.Forms.ComboBox comboBox1;
         private System.Windows.Forms.Button button1;
 
-        private cInstrumentPara _SpePara;
         private CARRAYQUEUE _SCPIQueue;
+        private int _Index;
+        private string _Command;
+        private string[] _Words;
 
         protected override void Dispose(bool disposing)
         {
@@ -82,22 +84,36 @@ namespace Agilent.N9340B.STK
         #endregion
 
         public cDlgSetPreamp(CARRAYQUEUE tSCPIQueue, cInstrumentPara tSpePara)
+            : this(tSCPIQueue, tSpePara.flag_PreAmp, "Preamp", new string[] { "Off", "On" }, ":POWer:GAIN", "OFF", "ON")
+        {
+        }
+
+        /// <summary>
+        /// The other two-choice dialogs: tIndex is the current choice, tWords the command word of
+        /// each item.
+        /// </summary>
+        protected cDlgSetPreamp(CARRAYQUEUE tSCPIQueue, int tIndex, string tTitle, string[] tItems, string tCommand, params string[] tWords)
         {
             InitializeComponent();
 
-            _SpePara = tSpePara;
             _SCPIQueue = tSCPIQueue;
+            _Index = tIndex;
+            _Command = tCommand;
+            _Words = tWords;
+            Text = tTitle;
+            comboBox1.Items.Clear();
+            comboBox1.Items.AddRange(tItems);
         }
 
         private void cDlgSetPreamp_Load(object sender, EventArgs e)
         {
-            comboBox1.SelectedIndex = _SpePara.flag_PreAmp;
+            comboBox1.SelectedIndex = _Index;
         }
 
         private void button1_Click(object sender, EventArgs e)
         {
             // With nothing selected no command is queued, yet the dialog still closes.
-            cDlgSetValue.InsertChoice(_SCPIQueue, ":POWer:GAIN", comboBox1, "OFF", "ON");
+            cDlgSetValue.InsertChoice(_SCPIQueue, _Command, comboBox1, _Words);
             Close();
         }
 

@@ -14,8 +14,10 @@ namespace Agilent.N9340B.STK
         private System.Windows.Forms.CheckBox checkBox1;
         private System.Windows.Forms.Button button1;
 
-        private cInstrumentPara _SpePara;
         private CARRAYQUEUE _SCPIQueue;
+        private double _Value;
+        private byte _Flag;
+        private string _Command;
 
         protected override void Dispose(bool disposing)
         {
@@ -109,23 +111,34 @@ namespace Agilent.N9340B.STK
         #endregion
 
         public cDlgSetRBWValue(CARRAYQUEUE tSCPIQueue, cInstrumentPara tSpePara)
+            : this(tSCPIQueue, tSpePara.RBW, tSpePara.flag_RBW, "RBW", ":BANDwidth")
+        {
+        }
+
+        /// <summary>
+        /// The video bandwidth dialog: tValue (Hz) is shown, tFlag 0 means Auto.
+        /// </summary>
+        protected cDlgSetRBWValue(CARRAYQUEUE tSCPIQueue, double tValue, byte tFlag, string tTitle, string tCommand)
         {
             InitializeComponent();
 
-            _SpePara = tSpePara;
             _SCPIQueue = tSCPIQueue;
+            _Value = tValue;
+            _Flag = tFlag;
+            _Command = tCommand;
+            Text = tTitle;
         }
 
         private void cDlgSetRBWValue_Load(object sender, EventArgs e)
         {
-            cDlgSetValue.ShowValue(_SpePara.RBW, textBox1, comboBox1);
-            checkBox1.Checked = 0 == _SpePara.flag_RBW;
+            cDlgSetValue.ShowValue(_Value, textBox1, comboBox1);
+            checkBox1.Checked = 0 == _Flag;
         }
 
         private void button1_Click(object sender, EventArgs e)
         {
             // A value that is not a number queues nothing and keeps the dialog open.
-            if (cDlgSetValue.Insert(_SCPIQueue, ":BANDwidth", checkBox1, textBox1, comboBox1))
+            if (cDlgSetValue.Insert(_SCPIQueue, _Command, checkBox1, textBox1, comboBox1))
             {
                 Close();
             }

@@ -1,109 +1,15 @@
 using System;
-using System.Windows.Forms;
 
 namespace Agilent.N9340B.STK
 {
     /// <summary>
     /// Set Sweep Mode
     /// </summary>
-    public class cDlgSetSweepMode : System.Windows.Forms.Form
+    public class cDlgSetSweepMode : cDlgSetPreamp
     {
-        private System.ComponentModel.IContainer components = null;
-        private System.Windows.Forms.ComboBox comboBox1;
-        private System.Windows.Forms.Button button1;
-
-        private cInstrumentPara _SpePara;
-        private CARRAYQUEUE _SCPIQueue;
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-            {
-                if (components != null)
-                {
-                    components.Dispose();
-                }
-            }
-            base.Dispose(disposing);
-        }
-
-        #region Windows Form Designer generated code
-        /// <summary>
-        /// Required method for Designer support - do not modify
-        /// the contents of this method with the code editor.
-        /// </summary>
-        private void InitializeComponent()
-        {
-            this.comboBox1 = new System.Windows.Forms.ComboBox();
-            this.button1 = new System.Windows.Forms.Button();
-            this.SuspendLayout();
-            // 
-            // comboBox1
-            // 
-            this.comboBox1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-            this.comboBox1.Items.AddRange(new object[] {
-            "Normal",
-            "Fast"});
-            this.comboBox1.Location = new System.Drawing.Point(7, 2);
-            this.comboBox1.Name = "comboBox1";
-            this.comboBox1.Size = new System.Drawing.Size(115, 26);
-            this.comboBox1.TabIndex = 1;
-            this.comboBox1.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.cDlgSetSweepMode_KeyPress);
-            // 
-            // button1
-            // 
-            this.button1.Location = new System.Drawing.Point(33, 33);
-            this.button1.Name = "button1";
-            this.button1.Size = new System.Drawing.Size(65, 23);
-            this.button1.TabIndex = 20;
-            this.button1.Text = "&Set";
-            this.button1.Click += new System.EventHandler(this.button1_Click);
-            this.button1.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.cDlgSetSweepMode_KeyPress);
-            // 
-            // cDlgSetSweepMode
-            // 
-            this.AutoScaleDimensions = new System.Drawing.SizeF(8F, 18F);
-            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(147, 61);
-            this.Controls.Add(this.button1);
-            this.Controls.Add(this.comboBox1);
-            this.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
-            this.Name = "cDlgSetSweepMode";
-            this.ShowIcon = false;
-            this.ShowInTaskbar = false;
-            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
-            this.Text = "Sweep Mode";
-            this.KeyPress += new System.Windows.Forms.KeyPressEventHandler(this.cDlgSetSweepMode_KeyPress);
-            this.Load += new System.EventHandler(this.cDlgSetSweepMode_Load);
-            this.ResumeLayout(false);
-
-        }
-        #endregion
-
         public cDlgSetSweepMode(CARRAYQUEUE tSCPIQueue, cInstrumentPara tSpePara)
+            : base(tSCPIQueue, tSpePara.flag_FastSwp, "Sweep Mode", new string[] { "Normal", "Fast" }, ":SWEep:MODE", "NORMal", "FAST")
         {
-            InitializeComponent();
-
-            _SpePara = tSpePara;
-            _SCPIQueue = tSCPIQueue;
-        }
-
-        private void cDlgSetSweepMode_Load(object sender, EventArgs e)
-        {
-            comboBox1.SelectedIndex = _SpePara.flag_FastSwp;
-        }
-
-        private void button1_Click(object sender, EventArgs e)
-        {
-            // With nothing selected no command is queued, yet the dialog still closes.
-            cDlgSetValue.InsertChoice(_SCPIQueue, ":SWEep:MODE", comboBox1, "NORMal", "FAST");
-            Close();
-        }
-
-        private void cDlgSetSweepMode_KeyPress(object sender, KeyPressEventArgs e)
-        {
-            cDlgSetValue.OnKeyPress(this, button1, e);
         }
     }
 }
