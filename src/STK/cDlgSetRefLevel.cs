@@ -13,8 +13,10 @@ namespace Agilent.N9340B.STK
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.Button button1;
 
-        private cInstrumentPara _SpePara;
         private CARRAYQUEUE _SCPIQueue;
+        private double _Value;
+        private string _Unit;
+        private string _Command;
 
         protected override void Dispose(bool disposing)
         {
@@ -91,23 +93,34 @@ namespace Agilent.N9340B.STK
         #endregion
 
         public cDlgSetRefLevel(CARRAYQUEUE tSCPIQueue, cInstrumentPara tSpePara)
+            : this(tSCPIQueue, tSpePara.RefLevel, tSpePara.CYUnit.ToString(), "Ref Level", ":DISPlay:WINDow:TRACe:Y:SCALe:RLEVel")
+        {
+        }
+
+        /// <summary>
+        /// The reference offset dialog: tValue is shown in tUnit, tCommand takes the new value.
+        /// </summary>
+        protected cDlgSetRefLevel(CARRAYQUEUE tSCPIQueue, double tValue, string tUnit, string tTitle, string tCommand)
         {
             InitializeComponent();
 
-            _SpePara = tSpePara;
             _SCPIQueue = tSCPIQueue;
+            _Value = tValue;
+            _Unit = tUnit;
+            _Command = tCommand;
+            Text = tTitle;
         }
 
         private void cDlgSetRefLevel_Load(object sender, EventArgs e)
         {
-            cDlgSetValue.ShowValue(_SpePara.RefLevel, textBox1, null);
-            label1.Text = _SpePara.CYUnit.ToString();
+            cDlgSetValue.ShowValue(_Value, textBox1, null);
+            label1.Text = _Unit;
         }
 
         private void button1_Click(object sender, EventArgs e)
         {
             // A value that is not a number queues nothing and keeps the dialog open.
-            if (cDlgSetValue.Insert(_SCPIQueue, ":DISPlay:WINDow:TRACe:Y:SCALe:RLEVel", null, textBox1, null))
+            if (cDlgSetValue.Insert(_SCPIQueue, _Command, null, textBox1, null))
             {
                 Close();
             }
