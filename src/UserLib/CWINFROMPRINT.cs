@@ -32,6 +32,8 @@ namespace Agilent.N9340B.UserLib
         public void ShowPrintPreviewDialog()
         {
             PrintPreviewDialog tDlg = new PrintPreviewDialog();
+            // Mono's dialogs leave their own controller on the document, so each job starts anew.
+            _PrintDoc.PrintController = new StandardPrintController();
             _PrintDoc.PrintPage += new PrintPageEventHandler(PrintDoc_PrintPage);
             try
             {
@@ -58,6 +60,7 @@ namespace Agilent.N9340B.UserLib
         public void ShowPrintDialog()
         {
             PrintDialog tDlg = new PrintDialog();
+            _PrintDoc.PrintController = new StandardPrintController();
             _PrintDoc.PrintPage += new PrintPageEventHandler(PrintDoc_PrintPage);
             try
             {

@@ -13,8 +13,9 @@ using Xunit;
 namespace App.Tests
 {
     /// <summary>
-    /// Print jobs through cPrint's public steps. The pages are caught by a PreviewPrintController
-    /// on cPrint's document, and the Print dialog is confirmed by a timer.
+    /// Print jobs through cPrint's public steps. The Print dialog is confirmed by a timer, which
+    /// first swaps the standard controller found on cPrint's document, the printer, for a
+    /// PreviewPrintController that catches the pages.
     /// </summary>
     public class PrintTests
     {
@@ -81,9 +82,8 @@ namespace App.Tests
         /// </summary>
         private static PreviewPageInfo[] PrintJob(cPrint tPrint, List<string> tFooters)
         {
-            PrintDocument tDoc = (PrintDocument)typeof(cPrint).GetField("_PrintDoc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tPrint);
+            PrintDocument tDoc = Document(tPrint);
             PreviewPrintController tController = new PreviewPrintController();
-            tDoc.PrintController = tController;
             // Subscribed before cPrint's handler, so it sees the footer of the page about to be drawn.
             PrintPageEventHandler tRecord = (s, e) => tFooters.Add(tPrint.PageLayout._PageFooter._PageNumber);
             tDoc.PrintPage += tRecord;
@@ -94,13 +94,47 @@ namespace App.Tests
                 {
                     foreach (Form f in new ArrayList(Application.OpenForms))
                         if (f.GetType().Name == "DialogForm" && f.AcceptButton != null)
+                        {
+                            // A job bound elsewhere keeps its controller, and no page is caught.
+                            if (tDoc.PrintController is StandardPrintController)
+                                tDoc.PrintController = tController;
                             ((Button)f.AcceptButton).PerformClick();
+                        }
                 };
                 tPressOK.Start();
                 tPrint.ShowPrintDialog();
             }
             tDoc.PrintPage -= tRecord;
             return tController.GetPreviewPageInfo();
+        }
+
+        private static PrintDocument Document(cPrint tPrint)
+        {
+            return (PrintDocument)typeof(cPrint).GetField("_PrintDoc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tPrint);
+        }
+
+        /// <summary>
+        /// Runs Print Preview and closes it once it has drawn its pages (or after 5 s).
+        /// </summary>
+        private static void PreviewJob(cPrint tPrint)
+        {
+            int tDrawn = 0, tTicks = 0;
+            PrintPageEventHandler tCount = (s, e) => tDrawn++;
+            Document(tPrint).PrintPage += tCount;
+            using (Timer tClose = new Timer())
+            {
+                tClose.Interval = 100;
+                tClose.Tick += (s, e) =>
+                {
+                    if (tDrawn > 0 || ++tTicks > 50)
+                        foreach (Form f in new ArrayList(Application.OpenForms))
+                            if (f is PrintPreviewDialog)
+                                f.Close();
+                };
+                tClose.Start();
+                tPrint.ShowPrintPreviewDialog("Preview");
+            }
+            Document(tPrint).PrintPage -= tCount;
         }
 
         /// <summary>
@@ -149,10 +183,13 @@ namespace App.Tests
         }
 
         [Fact]
-        public void SecondJobDrawsEachPageOnce()
+        public void JobAfterPrintAndPreviewDrawsEachPageOnce()
         {
             cPrint tPrint = FourGraphsOn1C2R();
             PrintJob(tPrint, new List<string>());
+            tPrint.AdjustPageSetting();
+            tPrint.AccountPageNum();
+            PreviewJob(tPrint);
             tPrint.AdjustPageSetting();
             tPrint.AccountPageNum();
             List<string> tFooters = new List<string>();
