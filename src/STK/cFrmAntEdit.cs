@@ -187,6 +187,8 @@ namespace Agilent.N9340B.STK
 		private List<double[]> GetRows()
 		{
 			List<double[]> tRows = new List<double[]>();
+			// The value still being typed is committed first.
+			dataGridView1.EndEdit();
 			foreach (DataGridViewRow tRow in dataGridView1.Rows)
 			{
 				if (tRow.IsNewRow)
@@ -195,7 +197,7 @@ namespace Agilent.N9340B.STK
 				}
 				try
 				{
-					tRows.Add(new double[] { Convert.ToDouble(tRow.Cells[0].Value), Convert.ToDouble(tRow.Cells[1].Value) });
+					tRows.Add(new double[] { Convert.ToDouble(tRow.Cells[0].Value ?? ""), Convert.ToDouble(tRow.Cells[1].Value ?? "") });
 				}
 				catch
 				{

@@ -153,10 +153,10 @@ namespace Agilent.N9340B.STK
 					for (int i = 0; i < tCount; i++)
 					{
 						double tAmplitude = tBR.ReadDouble();
-						MSKPoint tPoint = new MSKPoint(i + 1, tBR.ReadDouble(), tAmplitude, "", _LimPara.DataUnit, _LimPara.Offset);
+						// Shown unrounded, so that a save writes back the value read.
+						dataGridView1.Rows.Add(tBR.ReadDouble(), CDATACOVER.ConverUnitValue(tAmplitude + _LimPara.Offset, EDATAUNIT.dBm, _LimPara.DataUnit));
 						tBR.ReadUInt16();
 						tBR.ReadUInt16();
-						dataGridView1.Rows.Add(tPoint._Frequency, tPoint._Amplitude);
 					}
 				}
 			}
@@ -208,6 +208,8 @@ namespace Agilent.N9340B.STK
 		private List<double[]> GetRows()
 		{
 			List<double[]> tRows = new List<double[]>();
+			// The value still being typed is committed first.
+			dataGridView1.EndEdit();
 			foreach (DataGridViewRow tRow in dataGridView1.Rows)
 			{
 				if (tRow.IsNewRow)
@@ -216,7 +218,7 @@ namespace Agilent.N9340B.STK
 				}
 				try
 				{
-					tRows.Add(new double[] { Convert.ToDouble(tRow.Cells[0].Value), Convert.ToDouble(tRow.Cells[1].Value) });
+					tRows.Add(new double[] { Convert.ToDouble(tRow.Cells[0].Value ?? ""), Convert.ToDouble(tRow.Cells[1].Value ?? "") });
 				}
 				catch
 				{

@@ -94,6 +94,9 @@ namespace Agilent.N9340B.STK
 			catch
 			{
 				MessageBox.Show("Open file fault,check again please.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				// The caller shows the window and then records the file as open; the window closes
+				// after that, and its close removes the file again.
+				Shown += delegate { BeginInvoke(new MethodInvoker(Close)); };
 			}
 		}
 

@@ -230,7 +230,11 @@ namespace App.Tests
             DataGridView tGrid = All(tEditor).OfType<DataGridView>().Single();
             tGrid.Rows.Add(100.0, -20.0);
             tGrid.Rows.Add(200.0, -35.5);
+            tGrid.Rows.Add(300.0);
 
+            Assert.Equal(new[] { "Error" }, WithDialogs(() => cFileHandle.SaveAsFile(tEditor), tPath, "OK"));
+            Assert.False(File.Exists(tPath));
+            tGrid.Rows.RemoveAt(2);
             WithDialogs(() => cFileHandle.SaveAsFile(tEditor), tPath);
             tEditor.Close();
             Assert.False(cFileHandle.SearchFile(tPath));
@@ -239,6 +243,22 @@ namespace App.Tests
             cFrmMaskEdit tReopened = _Main.MdiChildren.OfType<cFrmMaskEdit>().Single();
             Assert.StartsWith("Limit Edit - MASK1.LIM", tReopened.Text);
             Assert.Equal(new[] { new[] { 100.0, -20.0 }, new[] { 200.0, -35.5 } }, Rows(tReopened));
+
+            // The same file in W, opened and saved unchanged, keeps its stored dBm.
+            tReopened.Close();
+            byte[] tBytes = File.ReadAllBytes(tPath);
+            tBytes[52] = (byte)Agilent.N9340B.UserLib.EDATAUNIT.W;
+            File.WriteAllBytes(tPath, tBytes.Take(tBytes.Length - 2).ToArray());
+            cFileHandle.WriteCheckSum(tPath);
+            WithDialogs(() => cFileHandle.OpenFile(eFileType.MSK), tPath);
+            cFileHandle.SaveFile(_Main.MdiChildren.OfType<cFrmMaskEdit>().Single());
+            using (BinaryReader tBR = new BinaryReader(File.OpenRead(tPath)))
+            {
+                tBR.BaseStream.Position = 0x100 + 461 * 18 + 2;
+                Assert.Equal(-20.0, tBR.ReadDouble(), 9);
+                tBR.BaseStream.Position += 12;
+                Assert.Equal(-35.5, tBR.ReadDouble(), 9);
+            }
         }
 
         [Fact]
