@@ -26,9 +26,16 @@ namespace Agilent.N9340B
             for (int i = 0; i < myProcess.Length; i++)
             {
                 // compare current process name with all process one by one
-                if (currentProcessName == myProcess[i].ProcessName)
+                try
                 {
-                    processCount++;
+                    if (currentProcessName == myProcess[i].ProcessName)
+                    {
+                        processCount++;
+                    }
+                }
+                catch (InvalidOperationException)
+                {
+                    // the process ended after the list was taken
                 }
             }
             // if process count is greater then 1 then application is already running

@@ -2787,7 +2787,7 @@ namespace Agilent.N9340B.STK
                     {
                         if (_N9340LimPara.XMode == 1)
                         {
-                            msk._Frequency += 1.5e+09;
+                            msk._Frequency += 1500;
                         }
                     }
                     msk._Amplitude = Convert.ToDouble(s[1]);
@@ -2807,7 +2807,7 @@ namespace Agilent.N9340B.STK
                     {
                         if (_N9340LimPara.XMode == 1)
                         {
-                            msk._Frequency += 1.5e+09;
+                            msk._Frequency += 1500;
                         }
                     }
                     msk._Amplitude = Convert.ToDouble(s[3]);

@@ -52,8 +52,13 @@ namespace Agilent.N9340B.STK
       //栅格
       public eMonitorGrid GraphGrid
       {
-         // The grid setting is handed only to trace 0.
-         set { _Traces[0].GraphGrid = value; }
+         set
+         {
+            for (int i = 0; i < TRACE_NUM; i++)
+            {
+               _Traces[i].GraphGrid = value;
+            }
+         }
       }
       //图表区域
       public Rectangle ChartRect

@@ -2174,7 +2174,7 @@ namespace Agilent.N9340B.STK
             // Drops frames newer than the last displayed one, then drops frames older than the
             // visible window height. Only the frames currently on screen, counted as one row per
             // frame, are saved.
-            for (int i = _LastDispFrameIndex + 1; i < tTempSpectrogram.frameCount - 1; i++)
+            for (int i = _LastDispFrameIndex + 1; i < tTempSpectrogram.frameCount; i++)
             {
                 tTempSpectrogram.frame.RemoveAt(_LastDispFrameIndex + 1);
             }

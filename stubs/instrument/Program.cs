@@ -1003,7 +1003,7 @@ namespace StandIn
                 w.Write(t._AvgOn == 1 ? t._AvgCount : (ushort)0); w.Write(t._AvgOn);
                 for (int i = 0; i < POINTS; i++)
                 {
-                    w.Write(t._X[i]); w.Write((float)t._Y[i]); w.Write(ScreenY(t._Y[i]));
+                    w.Write(t._X[i]); w.Write((float)(t._Y[i] + _RefOffset)); w.Write(ScreenY(t._Y[i]));
                 }
             }
             else if (Is(new[] { what }, "PMARker", out n))
@@ -1028,11 +1028,11 @@ namespace StandIn
                 foreach (cMarker m in _Markers)
                 {
                     cTrace t = _Traces[m._Trace];
-                    w.Write(m._Mode == 1 ? Counted(t._X[m._Index]) : t._X[m._Index]); w.Write(t._Y[m._Index]);
+                    w.Write(m._Mode == 1 ? Counted(t._X[m._Index]) : t._X[m._Index]); w.Write(t._Y[m._Index] + _RefOffset);
                 }
                 foreach (cMarker m in _Markers)
                 {
-                    w.Write(m._RefX); w.Write(m._RefY);
+                    w.Write(m._RefX); w.Write(m._RefY + _RefOffset);
                 }
             }
             else

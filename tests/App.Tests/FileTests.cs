@@ -302,6 +302,17 @@ namespace App.Tests
             Assert.Equal(new[] { "OK!" }, tBoxes);
             string[] tLines = File.ReadAllLines(Path.Combine(tBack, "ESA1.LIM"));
             Assert.Equal(tData, tLines.SkipWhile(l => l != "[DATA]").Skip(1).ToArray());
+
+            // Relative points are offsets in MHz from the 1500 MHz centre.
+            string tRelative = Path.Combine(_Dir, "ESA2.LIM");
+            File.WriteAllText(tRelative, "[DESCRIPTION]\r\ntest\r\n[HEADER]\r\nFrequency Interpolation=LIN\r\n" +
+                "Amplitude Interpolation=LOG\r\nDomain=FREQ\r\nMode=RELATIVE\r\n[DATA]\r\n-100.000000\t-50.00\t100.000000\t-50.00");
+            WithDialogs(() => cFileHandle.ConvertToN9340Lim(), tRelative, tInst);
+            using (BinaryReader tReader = new BinaryReader(File.OpenRead(Path.Combine(tInst, "ESA2.LIM"))))
+            {
+                tReader.BaseStream.Position = 26;
+                Assert.Equal(1500e6, (tReader.ReadDouble() + tReader.ReadDouble()) / 2);
+            }
         }
 
         [Fact]
