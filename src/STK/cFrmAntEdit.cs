@@ -9,14 +9,14 @@ namespace Agilent.N9340B.STK
 	/// <summary>
 	/// Antenna factor editor (.ANT): rows of frequency (Hz) and factor (dB). The body is a UInt16
 	/// row count at 0x100, then each row as two doubles; the common header and the checksum wrap
-	/// it. cFrmSTDEdit edits its rows the same way.
+	/// it. cFrmSTDEdit edits its rows the same way, and cFrmMaskEdit reads and writes its own body.
 	/// </summary>
 	public class cFrmAntEdit : System.Windows.Forms.Form
 	{
 		private System.ComponentModel.IContainer components = null;
 		private System.Windows.Forms.DataGridView dataGridView1;
 		private System.Windows.Forms.DataGridViewTextBoxColumn Column1;
-		private System.Windows.Forms.DataGridViewTextBoxColumn Column2;
+		protected System.Windows.Forms.DataGridViewTextBoxColumn Column2;
 
 		private string _FilePath;
 		private string _Title;
@@ -131,12 +131,7 @@ namespace Agilent.N9340B.STK
 			{
 				using (BinaryReader tBR = new BinaryReader(new FileStream(_FilePath, FileMode.Open, FileAccess.Read, FileShare.Read)))
 				{
-					tBR.BaseStream.Position = 0x100;
-					int tCount = tBR.ReadUInt16();
-					for (int i = 0; i < tCount; i++)
-					{
-						dataGridView1.Rows.Add(tBR.ReadDouble(), tBR.ReadDouble());
-					}
+					ReadBody(tBR, dataGridView1.Rows);
 				}
 			}
 			catch
@@ -208,6 +203,30 @@ namespace Agilent.N9340B.STK
 			return tRows;
 		}
 
+		/// <summary>
+		/// Reads what follows the common header into the grid; called from the constructor.
+		/// </summary>
+		protected virtual void ReadBody(BinaryReader tBR, DataGridViewRowCollection tGridRows)
+		{
+			tBR.BaseStream.Position = 0x100;
+			int tCount = tBR.ReadUInt16();
+			for (int i = 0; i < tCount; i++)
+			{
+				tGridRows.Add(tBR.ReadDouble(), tBR.ReadDouble());
+			}
+		}
+
+		protected virtual void WriteBody(BinaryWriter tBW, List<double[]> tRows)
+		{
+			tBW.BaseStream.Position = 0x100;
+			tBW.Write((UInt16)tRows.Count);
+			foreach (double[] tRow in tRows)
+			{
+				tBW.Write(tRow[0]);
+				tBW.Write(tRow[1]);
+			}
+		}
+
 		private bool WriteFile(string tPath)
 		{
 			List<double[]> tRows = GetRows();
@@ -222,13 +241,7 @@ namespace Agilent.N9340B.STK
 					cFileHandle.WriteSaveDate(tBW);
 					cFileHandle.WriteSign(tBW);
 					cFileHandle.WriteFileMark(tBW, _FileType);
-					tBW.BaseStream.Position = 0x100;
-					tBW.Write((UInt16)tRows.Count);
-					foreach (double[] tRow in tRows)
-					{
-						tBW.Write(tRow[0]);
-						tBW.Write(tRow[1]);
-					}
+					WriteBody(tBW, tRows);
 				}
 			}
 			catch
