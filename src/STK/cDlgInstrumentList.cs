@@ -91,6 +91,7 @@ namespace Agilent.N9340B.STK
 				// check the availability of connected instrument
 				if(!VI.OpenInstrument(defaultRM,strDeviceAddress,out instrVISA))
 				{
+					VI.CloseResMag(defaultRM);
 					Cursor=Cursors.Default;
 					MessageBox.Show("Fail to connect to instrument!\nMake sure the Keysight Connection Expert is open!","Warning",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 					return;
@@ -121,8 +122,9 @@ namespace Agilent.N9340B.STK
 					string[] strArray=strIDN.Split(new char[]{','});
 
 					// The reply is split on commas and the second field is matched on its first
-					// five characters, so any model starting with N9340 passes.
-					if(String.Compare("N9340",0,strArray[1],0,"N9340".Length)==0)
+					// five characters, so any model starting with N9340 passes; a reply with no
+					// second field counts as another model.
+					if(strArray.Length>1 && String.Compare("N9340",0,strArray[1],0,"N9340".Length)==0)
 					{
 						break;
 					}
@@ -153,6 +155,8 @@ namespace Agilent.N9340B.STK
 			}
 			catch
 			{
+				Cursor=Cursors.Default;
+				MessageBox.Show("Fail to connect to instrument!","Warning",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 			}
 		}
 

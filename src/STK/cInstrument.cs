@@ -37,7 +37,7 @@ namespace Agilent.N9340B.STK
             cDlgInstrumentList tAdrList = new cDlgInstrumentList();
             tAdrList.ShowDialog();
             // An empty address means no instrument was picked, so nothing opens.
-            if( "" == tAdrList.VIDeviceAddress ) { return; }
+            if( "" == tAdrList.VIDeviceAddress ) { tAdrList.Dispose(); return; }
 
             switch( tISTHandleType )
             {
