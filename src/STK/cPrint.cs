@@ -397,6 +397,7 @@ namespace Agilent.N9340B.STK
                     new Point(_MarkerInfRect.X, _MarkerInfRect.Y + 2 * (_MarkerInfRect.Height / 3)),
                     new Point(_MarkerInfRect.Right, _MarkerInfRect.Y + 2 * (_MarkerInfRect.Height / 3)));
             }
+            tPen.Dispose();
             string mInfo = "";
             int mIndex = 0;
             Font tFont = new Font("Tahoma", 9);
@@ -497,6 +498,8 @@ namespace Agilent.N9340B.STK
                     mIndex++;
                 }
             }
+            tFont.Dispose();
+            tBrush.Dispose();
         }
         public void ShowPrintPreviewDialog(string tDocName)
         {

@@ -520,11 +520,14 @@ namespace Agilent.N9340B.STK
             {
                 _Labels[42].Specialflag = true;
             }
-            // This only hides the label; nothing here makes it visible again, so AdjustGraphPara's
-            // visibility array decides that.
+            // The label shows only while PSD is available; AdjustGraphPara leaves this slot alone.
             if (_SpePara.flag_PSDEnable==false)
             {
                 _Labels[42].Visible = false;
+            }
+            else
+            {
+                _Labels[42].Visible = true;
             }
             if (1 == _SpePara.flag_Swp)
             {

@@ -133,10 +133,14 @@ namespace Agilent.N9340B.STK
             try
             {
                 SizeF ef1;
-                this._PageBMP.Dispose();
+                this._PageGraphic.Dispose();
+                if (this._PageBMP != null)
+                {
+                    this._PageBMP.Dispose();
+                }
                 this._PageBMP = null;
-                // The old bitmap is disposed first. If this constructor throws, for example on a
-                // zero width or height, _PageBMP is left null.
+                // The old graphics and bitmap are disposed first. If this constructor throws, for
+                // example on a zero width or height, _PageBMP is left null until the next setting.
                 this._PageBMP = new System.Drawing.Bitmap(this._PageSetting._PageRect.Width, this._PageSetting._PageRect.Height);
                 this._PageRect.Width = this._PageBMP.Width;
                 this._PageRect.Height = this._PageBMP.Height;
@@ -214,11 +218,12 @@ namespace Agilent.N9340B.STK
             }
             this._PageLayout._PageHeader._TextRect.Y = this._PageLayout._PageHeader._Rect.Bottom - this._PageLayout._PageHeader._TextRect.Height - 2;
             this._PageLayout._PageHeader._LogoRect.X = this._PageLayout._PageHeader._Rect.Left;
-            this._PageLayout._PageHeader._LogoRect.Y = this._PageLayout._PageHeader._Rect.Top - 2;
+            this._PageLayout._PageHeader._LogoRect.Y = this._PageLayout._PageHeader._Rect.Top + 2;
             // The logo is loaded on every layout pass, even when it is hidden. If the configured
             // path fails, the path is replaced by a default logo under the application folder, and
             // that replacement is kept for later passes. If the default also fails, the exception
-            // reaches OnPageLayout.
+            // reaches OnPageLayout. The image of the previous pass is released once a new one loads.
+            System.Drawing.Image image1 = this._PageLayout._PageHeader._LogoIMG;
             try
             {
                 this._PageLayout._PageHeader._LogoIMG = Image.FromFile(this._PageLayout._PageHeader._LogoPath);
@@ -227,6 +232,10 @@ namespace Agilent.N9340B.STK
             {
                 this._PageLayout._PageHeader._LogoPath = System.IO.Path.Combine(cSystem._ApplicatinPath, "LOGO", "Keysight.jpg");
                 this._PageLayout._PageHeader._LogoIMG = Image.FromFile(this._PageLayout._PageHeader._LogoPath);
+            }
+            if (image1 != null)
+            {
+                image1.Dispose();
             }
             this._PageLayout._PageHeader._LogoRect.Height = this._PageLayout._PageHeader._Rect.Height - 4;
             

@@ -197,6 +197,31 @@ namespace App.Tests
             AssertTwoPagesOfTwoGraphs(tPrint, tPages, tFooters);
         }
 
+        [Fact]
+        public void PageSettingAfterAFailedOneRebuildsThePage()
+        {
+            cPrintPage tPage = new cPrintPage();
+            sPrintPageSetting tA4 = new sPrintPageSetting();
+            tA4._PageRect = new Rectangle(0, 0, 827, 1169);
+            tA4._MarginRect = new Rectangle(100, 100, 627, 969);
+            using (Timer tClose = new Timer())
+            {
+                tClose.Interval = 100;
+                tClose.Tick += (s, e) =>
+                {
+                    foreach (Form f in new ArrayList(Application.OpenForms))
+                        if (f.GetType().Name == "MessageBoxForm")
+                            f.Close();
+                };
+                tClose.Start();
+                // A page of no size: its bitmap cannot be made, and a box says so.
+                tPage.PageSetting = new sPrintPageSetting();
+                tPage.PageSetting = tA4;
+            }
+            Assert.NotNull(tPage.PageBMP);
+            Assert.Equal(827, tPage.PageBMP.Width);
+        }
+
         private static string StoredFields(sPrintPageLayout t)
         {
             return string.Join("|", t._PageHeader._flag_Visible, t._PageHeader._flag_Logo, t._PageHeader._flag_Text, t._PageHeader._LogoPath,
