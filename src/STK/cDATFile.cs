@@ -97,13 +97,13 @@ namespace Agilent.N9340B.STK
         }
 
         /// <summary>
-        /// Picks the layout reader from _fileType, and for DEM files also from the file extension.
-        /// The extension comparison is case-sensitive, so "amd" is not treated as "AMD". Any
-        /// exception from open or read is reported to the user and turned into a false result.
+        /// Picks the layout reader from _fileType, and for DEM files also from the file extension,
+        /// in any case. Any exception from open or read is reported to the user and turned into a
+        /// false result.
         /// </summary>
         public bool ReadDataFromFile(String tFilePath, eFileType _fileType)
         {
-            BinaryReader tBR;
+            BinaryReader tBR = null;
             String[] tstr;
             try
             {
@@ -112,7 +112,7 @@ namespace Agilent.N9340B.STK
                 tBR = new BinaryReader(new FileStream(tFilePath, FileMode.Open, FileAccess.Read, FileShare.None));
                 // Only the text after the last dot is compared. A path with no dot yields the
                 // whole path as the "extension", which falls through to the AFSK branch.
-                tstr = tFilePath.Split('.');
+                tstr = tFilePath.ToUpper().Split('.');
                 OriginalFileName = tFilePath;
 
                 if (_fileType == eFileType.SEM)
@@ -210,6 +210,10 @@ namespace Agilent.N9340B.STK
             }
             catch (Exception ex)
             {
+                if (tBR != null)
+                {
+                    tBR.Close();
+                }
                 // Two dialogs are shown: first the raw exception text, then a generic hint.
                 MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                 MessageBox.Show("Open file fault,check again please.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Stop);
@@ -837,7 +841,7 @@ namespace Agilent.N9340B.STK
                     // The eye data begins with a 32-bit total byte count that sets the number of
                     // traces read.
                     int totBytes = tBR.ReadInt32();
-                    _intcount = totBytes / 40;
+                    _intcount = totBytes / _EYEMAXPOINTNUM;
                     for (int j = 0; j < _intcount; j++)
                     {
                         for (int k = 0; k < _EYEMAXPOINTNUM; k++)
@@ -2522,9 +2526,10 @@ namespace Agilent.N9340B.STK
         /// </summary>
         public bool readN9340Lim(string tPath)
         {
+            BinaryReader br = null;
             try
             {
-                BinaryReader br = new BinaryReader(new FileStream(tPath, System.IO.FileMode.Open, FileAccess.Read, FileShare.Read));
+                br = new BinaryReader(new FileStream(tPath, System.IO.FileMode.Open, FileAccess.Read, FileShare.Read));
                 br.BaseStream.Position = 26;
                 _N9340LimPara.StartF = br.ReadDouble() * 1E-06;
                 _N9340LimPara.StopF = br.ReadDouble() * 1E-06;
@@ -2564,6 +2569,10 @@ namespace Agilent.N9340B.STK
             }
             catch
             {
+                if (br != null)
+                {
+                    br.Close();
+                }
                 MessageBox.Show("Open file fault!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                 return false;
             }

@@ -308,6 +308,7 @@ namespace Agilent.N9340B.STK
 			}
 			catch
 			{
+				tBR.Close();
 				MessageBox.Show("Open file fault,check again please!","Error",MessageBoxButtons.OK,MessageBoxIcon.Error);
                 tBack=""; 
 			}
@@ -912,10 +913,8 @@ namespace Agilent.N9340B.STK
 						foreach(string Name in tODlg.FileNames)
 						{
 							//get path
-							string[] tNames=Name.Split('\\','/','.');
-							// The element before the last split piece is the file name without its
-							// extension. For example, "C:\a\T1.DAT" gives "T1".
-							string tCSVName=tNames[tNames.Length-2];
+							// The file name without its extension. For example, "C:\a\T1.DAT" gives "T1".
+							string tCSVName=Path.GetFileNameWithoutExtension(Name);
 							string tSavePath=tFDlg.SelectedPath+"\\"+tCSVName+".CSV";
 							// With the "all files" filter, the type of each file is taken from its
 							// extension.
@@ -989,14 +988,14 @@ namespace Agilent.N9340B.STK
 	
 
 		/// <summary>
-		/// The match is case-sensitive, so only upper-case extensions are recognized. Anything
-		/// unknown, or a name with no dot, falls back to DAT.
+		/// The extension is matched in any case. Anything unknown, or a name with no dot, falls
+		/// back to DAT.
 		/// </summary>
 		private static eFileType getFileType(string tfileName)
 		{
 			eFileType tFileType=eFileType.DAT;
 			string [] Fname=tfileName.Split('.');
-			switch (Fname[Fname.Length-1])
+			switch (Fname[Fname.Length-1].ToUpper())
 			{
 				case "DAT":
 					tFileType=eFileType.DAT;
@@ -1053,10 +1052,11 @@ namespace Agilent.N9340B.STK
 		{
 			
 			const int COUNT_TRACE_NUM=4;
+			BinaryWriter tSpeBW=null;
 			//create file first
 			try
 			{
-				BinaryWriter tSpeBW=new BinaryWriter(new FileStream(tFilePath,FileMode.Create,FileAccess.Write,FileShare.Read));
+				tSpeBW=new BinaryWriter(new FileStream(tFilePath,FileMode.Create,FileAccess.Write,FileShare.Read));
 
 				cFileHandle.WriteSaveDate(tSpeBW);
 				cFileHandle.WriteSign(tSpeBW);
@@ -1204,6 +1204,10 @@ namespace Agilent.N9340B.STK
 			}
 			catch
 			{
+				if(tSpeBW!=null)
+				{
+					tSpeBW.Close();
+				}
 				MessageBox.Show("Open file fault,check again please.","Error",MessageBoxButtons.OK,MessageBoxIcon.Error);
 			}
 			// The checksum is appended even when writing failed above, so it covers whatever the
@@ -1240,8 +1244,7 @@ namespace Agilent.N9340B.STK
 				{
 					foreach(string Name in tODlg.FileNames)
 					{
-						string[] tNames=Name.Split('\\','/','.');
-						string tSaveFileName=tNames[tNames.Length-2];
+						string tSaveFileName=Path.GetFileNameWithoutExtension(Name);
 						// The output keeps the source name with a .LIM extension. An existing file
 						// of that name in the output folder is handled by writeN9340Lim.
 						string tSavePath=tFDlg.SelectedPath+"\\"+tSaveFileName+".LIM";
@@ -1287,8 +1290,7 @@ namespace Agilent.N9340B.STK
 					int num=0;
 					foreach(string Name in tODlg.FileNames)
 					{
-						string[] tNames=Name.Split('\\','/','.');
-						string tSaveFileName=tNames[tNames.Length-2];
+						string tSaveFileName=Path.GetFileNameWithoutExtension(Name);
 						string tSavePath=tFDlg.SelectedPath+"\\"+tSaveFileName+".LIM";
 						//判断限制线是否合法
 						if("" ==  CheckFile(Name,eFileType.MSK))
@@ -1356,14 +1358,15 @@ namespace Agilent.N9340B.STK
 		
 		/// <summary>
 		/// Merges several spectrogram files into one. The header comes from the newest source, and
-		/// the frames are appended oldest file first. Any exception ends the merge without a
-		/// message.
+		/// the frames are appended oldest file first. Any exception ends the merge with a message.
 		/// </summary>
 		public static void CombineSPEFile()
 		{
 			string tSaveFileName="";       //目标文件路径
 			int tFrameCount=0;             //分帧数
 			int tFrameNum=0;               //每个源文件的分帧数
+			BinaryReader tBR=null;
+			BinaryWriter tBW=null;
 			try
 			{
 				//选择源文件文件
@@ -1431,8 +1434,8 @@ namespace Agilent.N9340B.STK
 							}
 						}
 						//Head part
-						BinaryReader tBR=new BinaryReader(new FileStream(tFiles[tFiles.Length-1].FileName,FileMode.Open,FileAccess.Read,FileShare.None));
-						BinaryWriter tBW=new BinaryWriter(new FileStream(tSaveFileName,FileMode.Create,FileAccess.Write,FileShare.Read));
+						tBR=new BinaryReader(new FileStream(tFiles[tFiles.Length-1].FileName,FileMode.Open,FileAccess.Read,FileShare.None));
+						tBW=new BinaryWriter(new FileStream(tSaveFileName,FileMode.Create,FileAccess.Write,FileShare.Read));
 						// Only the first 1024 bytes, up to 0x400, are copied. The frame marker is
 						// not copied, so the merged frames below are written without align bytes.
 						tBW.Write(tBR.ReadBytes(1024));
@@ -1501,7 +1504,20 @@ namespace Agilent.N9340B.STK
 					}
 				}
 			}
-			catch{}
+			catch(Exception e)
+			{
+				if(tBR!=null)
+				{
+					tBR.Close();
+				}
+				// A merge that stopped part way leaves no output file behind.
+				if(tBW!=null)
+				{
+					tBW.Close();
+					File.Delete(tSaveFileName);
+				}
+				MessageBox.Show(e.Message,"Error",MessageBoxButtons.OK,MessageBoxIcon.Error);
+			}
 		}
 
 		#endregion

@@ -326,6 +326,26 @@ namespace App.Tests
             Assert.Equal(new[] { "Notice", "Information！" }, tBoxes);
             string tCsv = File.ReadAllText(Path.Combine(tOut, "T1.CSV"));
             Assert.Contains("-20", tCsv);
+
+            // An eye diagram with all of its 100 rows of 41 bytes, through the demod filter.
+            string tEye = Path.Combine(_Dir, "EYE.AKE");
+            using (BinaryWriter tBW = new BinaryWriter(File.Create(tEye)))
+            {
+                tBW.Write(_Date);
+                cFileHandle.WriteSign(tBW);
+                tBW.Write(System.Text.Encoding.ASCII.GetBytes("AKE\0\0\0\0\0\0\0"));
+                tBW.Seek(0x400, SeekOrigin.Begin);
+                tBW.Write(100 * 41);
+                tBW.Write(new byte[100 * 41]);
+            }
+            cFileHandle.WriteCheckSum(tEye);
+            FieldInfo tFilter = typeof(cFileHandle).GetField("oldFileType", BindingFlags.NonPublic | BindingFlags.Static);
+            tFilter.SetValue(null, (int)eFileType.DEM);
+            tBoxes = WithDialogs(() => cFileHandle.ConvertDATs2CSVs(), tEye, tOut, "Yes", "OK");
+            tFilter.SetValue(null, 1);
+
+            Assert.Equal(new[] { "Notice", "Information！" }, tBoxes);
+            Assert.Contains("ASK Error", File.ReadAllText(Path.Combine(tOut, "EYE.CSV")));
         }
     }
 }
