@@ -109,7 +109,7 @@ namespace Agilent.N9340B.STK
             switch( comboBox1.SelectedIndex )
             {
                 case 0: 
-                    _SCPIQueue.Insert( "Std:AVERage:TYPE LOGPower" );                    
+                    _SCPIQueue.Insert( "Std:AVERage:TYPE:AUTO ON" );
                     break;
                 case 1: 
                     _SCPIQueue.Insert( "Std:AVERage:TYPE LOGPower" );

@@ -410,10 +410,11 @@ namespace Agilent.N9340B.STK
 
         private void ReadDataFromFile(string tFilePath)
         {
+            BinaryReader brDataFile = null;
             try
             {
                 // FileShare.None keeps other writers and readers out while the file is parsed.
-                BinaryReader brDataFile = new BinaryReader(
+                brDataFile = new BinaryReader(
                     new FileStream(tFilePath, FileMode.Open, FileAccess.Read, FileShare.None));
 
 
@@ -598,8 +599,12 @@ namespace Agilent.N9340B.STK
             }
             catch 
             {
-                // Any read failure shows this message and leaves whatever fields were already
-                // read. The constructor still goes on to wire up the graphs.
+                // Any read failure closes the file, shows this message and leaves whatever fields
+                // were already read. The constructor still goes on to wire up the graphs.
+                if (brDataFile != null)
+                {
+                    brDataFile.Close();
+                }
                 MessageBox.Show("Open file fault,check again please.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
         }
@@ -611,10 +616,11 @@ namespace Agilent.N9340B.STK
             int pipi = 11;
             int j, k;
             double nsum, dpower;
-            float [] meannoise = new float[3];
+            float [] meannoise = new float[4];
             meannoise[0] = 2.51F;
             meannoise[1] = 2.51F;
             meannoise[2] = 1.05F;
+            meannoise[3] = 1.05F;
 
             // The noise window spans 23 points, pipi on each side of the marker. Near either edge
             // it is clamped to stay inside 0..460. For example, mrkloc 5 gives j=0, k=22, and
@@ -640,8 +646,7 @@ namespace Agilent.N9340B.STK
                 nsum = 0.0;
                 for (int i = j; i <= k; i++)
                 {
-                    // meannoise is indexed by flag_Average, so only values 0, 1 and 2 are valid
-                    // here.
+                    // meannoise is indexed by flag_Average, 0 to 3; 3 is voltage averaging.
                     nsum = nsum + Math.Pow(10.0, (trace[i] + meannoise[tSpePara.flag_Average]) / 10.0F);
                 }
 
@@ -1031,7 +1036,10 @@ namespace Agilent.N9340B.STK
         {
             try
             {
-                tCanvas.FillRectangle(new SolidBrush(Color.Black), _DisplayRect);
+                using (SolidBrush tBack = new SolidBrush(Color.Black))
+                {
+                    tCanvas.FillRectangle(tBack, _DisplayRect);
+                }
 
                 for (int i = 0; i < GRAPH_NUM; i++)
                 {
@@ -1905,7 +1913,7 @@ namespace Agilent.N9340B.STK
                 _Markers[mrki]._DeltaX = _Markers[mrki]._MakerX;
                 _Markers[mrki]._DeltaXValue = _Markers[mrki]._MakerXValue;
                 _Markers[mrki]._DeltaYValue = _Markers[mrki]._MakerYValue;
-                _Markers[mrki]._DeltaYValuedBm = _Markers[mrki]._MakerYValue;
+                _Markers[mrki]._DeltaYValuedBm = _Markers[mrki]._MakerYValuedBm;
                 _Markers[mrki]._DeltaXValueSet = _Markers[mrki]._DeltaXValue;
                 _Markers[mrki]._DeltaYValueSet = _Markers[mrki]._DeltaYValue;
 

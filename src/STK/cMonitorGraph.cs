@@ -296,7 +296,7 @@ namespace Agilent.N9340B.STK
       public UInt16 GetYAxis(double currentamp, double refLevel, double coe, byte scaltype, UInt16 ypoints)
       {
          double referamp;
-         Int16 tYValue;
+         double tYValue;
 
          if (scaltype == 1)
          {
@@ -310,9 +310,8 @@ namespace Agilent.N9340B.STK
             referamp = refLevel;
          }
          // Y grows downward from the reference level. A level above the reference gives a negative
-         // value, which is clamped to 0 below. The cast to Int16 happens before the clamp, so
-         // products beyond the Int16 range wrap instead of clamping.
-         tYValue = (Int16)Math.Round((referamp - currentamp) * coe);
+         // value, which is clamped to 0 below. The value stays a double until it is clamped.
+         tYValue = Math.Round((referamp - currentamp) * coe);
 
          // Values are kept in 0..ypoints, so traces and markers never draw outside the chart.
          // Example: ref -20 dBm, 7 points/dB and a -30 dBm sample give 70.
@@ -1043,7 +1042,11 @@ namespace Agilent.N9340B.STK
             if (!_SpePara.flag_CMM)
             {
                // This message is drawn over the grid whenever flag_CMM is false.
-               tCanvas.DrawString("Communication error,close current monitor and try again!", new Font("Tahoma", 10, FontStyle.Bold), new SolidBrush(Color.Red), _ChartRect.X + 10, _ChartRect.Y + 10);
+               using (Font tFont = new Font("Tahoma", 10, FontStyle.Bold))
+               using (SolidBrush tBrush = new SolidBrush(Color.Red))
+               {
+                  tCanvas.DrawString("Communication error,close current monitor and try again!", tFont, tBrush, _ChartRect.X + 10, _ChartRect.Y + 10);
+               }
             }
 
             //画标尺

@@ -750,7 +750,7 @@ namespace Agilent.N9340B.STK
                                 _Labels[12].Text = "Marker5(N):";
                                 if (0 == _SpePara.Span)
                                 {
-                                    _Labels[13].Text = CDATACOVER.DataLevel(_MarkersData[4]._MakerXValue) + "s";
+                                    _Labels[13].Text = CDATACOVER.DataLevel(_MarkersData[4]._MakerXValue) + " s";
                                 }
                                 else
                                 {

@@ -364,13 +364,11 @@ namespace Agilent.N9340B.UserLib
                 case EDATAUNIT.W:
 
 
-                    // Rounding to six decimals makes any power below 5e-7 W return 0.
-                    return Math.Round(Math.Pow(10, (tMbValue - 30) / 10),6);
+                    return Math.Pow(10, (tMbValue - 30) / 10);
                 case EDATAUNIT.V:
 
 
-                    // Rounding to six decimals makes any voltage below 5e-7 V return 0.
-                    return Math.Round(Math.Pow(10, (tMbValue - LGSQRT20) / 20),6);
+                    return Math.Pow(10, (tMbValue - LGSQRT20) / 20);
                 default: return 0;
             }
         }

@@ -65,6 +65,15 @@ namespace App.Tests
         }
 
         [Fact]
+        public void AverageTypeDialog_QueuesAutoForAuto()
+        {
+            using (var tDlg = new cDlgSetAverageType(_Queue, new cInstrumentPara { flag_Average = 1 }))
+            {
+                Assert.Equal("Std:AVERage:TYPE:AUTO ON", Set(tDlg, null, "Auto"));
+            }
+        }
+
+        [Fact]
         public void TraceDialogs_QueueForTheirTrace()
         {
             var tTrc = Enumerable.Range(0, 4).Select(i => new cTracePara { _TraceMode = 1, _TraceVideoAvgValue = 50, _TraceAvgflag = 1 }).ToArray();

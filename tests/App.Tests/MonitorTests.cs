@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Agilent.N9340B.STK;
+using Agilent.N9340B.UserLib;
 using Xunit;
 
 namespace App.Tests
@@ -176,6 +177,68 @@ namespace App.Tests
                 tFrm.Close();
                 Assert.False(cInstrument.SearchIST(s.Resource));
             }
+        }
+
+        [Fact]
+        public void TraceViewNoiseMarkerUnderVoltageAverageMovesAndTakesDelta()
+        {
+            // A trace file (notes/monitor.md 2.3): ref -10 dBm at 10 dB/div, 0-3 GHz, RBW 30 kHz,
+            // average type 3 (voltage), trace 1 at -80 dBm with -20 dBm at point 153, marker 1 on as
+            // a noise marker.
+            string tPath = Path.Combine(Path.GetTempPath(), "noise-" + Guid.NewGuid().ToString("N") + ".DAT");
+            using (BinaryWriter b = new BinaryWriter(File.Create(tPath)))
+            {
+                b.Write(new byte[3328 + 461 * 14]);
+                b.Seek(261, SeekOrigin.Begin); b.Write(-10.0);
+                b.Seek(293, SeekOrigin.Begin); b.Write(3e9); b.Write(0.0); b.Write(3e9);
+                b.Seek(333, SeekOrigin.Begin); b.Write(30e3);
+                b.Seek(367, SeekOrigin.Begin); b.Write((byte)3);
+                b.Seek(380, SeekOrigin.Begin); b.Write((byte)3);
+                for (int i = 1; i < 4; i++)
+                {
+                    b.Seek(768 + 9 * i, SeekOrigin.Begin); b.Write((byte)4);
+                }
+                b.Seek(1329, SeekOrigin.Begin); b.Write(new byte[] { 1, 0, 2, 0 });
+                b.Seek(3328, SeekOrigin.Begin);
+                for (int i = 0; i < 461; i++)
+                {
+                    b.Write(i * 3e9 / 460); b.Write(i == 153 ? -20f : -80f); b.Write((ushort)0);
+                }
+            }
+
+            string tBox = null;
+            System.Windows.Forms.Timer tTimer = new System.Windows.Forms.Timer { Interval = 200 };
+            tTimer.Tick += (o, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
+                {
+                    tBox = (string)Field(f, "msgbox_text");
+                    f.Close();
+                }
+            };
+            tTimer.Start();
+            cInstrumentPara tSpePara = null;
+            cMarkerData[] tMarkers = null;
+            cMarkerPara[] tMkrPara = null;
+            cMonitor tView = new cMonitor(false, "", ref tSpePara, ref tMarkers, ref tMkrPara, tPath);
+            tTimer.Dispose();
+            Assert.Null(tBox);
+
+            // Marker Control in the trace view: Peak, then Delta.
+            tView.SetMarkertoPeak(1);
+            Assert.Equal(153, tMarkers[0]._MakerX);
+            Assert.InRange(tMarkers[0]._MakerYValue, -85, -70);
+            tView.SetMarkerDelta(1, 1);
+            Assert.Equal(tMarkers[0]._MakerY, tMarkers[0]._DeltaY);
+            File.Delete(tPath);
+        }
+
+        [Fact]
+        public void OffsetKeepsLowLinearLevels()
+        {
+            // 1 nW is -60 dBm and 22.36 uV is -80 dBm at 50 ohm; the offsets lift them by 10 and 20 dB.
+            Assert.Equal(1e-8, CDATACOVER.ValueAddOffset(1e-9, EDATAUNIT.W, 10), 15);
+            Assert.Equal(2.236e-4, CDATACOVER.ValueAddOffset(2.236e-5, EDATAUNIT.V, 20), 7);
         }
 
         [Fact]
