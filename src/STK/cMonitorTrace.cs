@@ -104,115 +104,114 @@ namespace Agilent.N9340B.STK
         /// </summary>
         public bool OnPaint(Graphics tCanvas)
         {
-            using (Font fnt = new Font("Tahoma", 8))
-            {
-                //确定是否具备绘图条件
-                if (!_Visible)
-                    return true;
-                if (_Bland)
-                    return true;
-                //开始绘制实际的轨迹
-                try
-                {
-                    Pen pen = new Pen(_Color);
-                    // Tension 0 draws straight segments between the points.
-                    tCanvas.DrawCurve(pen, _Points, 0f);
-                    pen.Dispose();
-
-                    SolidBrush tBrush;
-                    if (_DisplayInPrintReview)
-                    {
-                        tBrush = new SolidBrush(Color.Black);
-                    }
-                    else
-                    {
-                        tBrush = new SolidBrush(Color.White);
-                    }
-
-                    double ValueY;
-                    String strY = "";
-
-                    double minValue;
-                    double maxValue;
-                    double Step;
-                    //左边边计量坐标
-                    for (int i = 1; i < 11; i++)
-                    {
-                        if (_SpePara.flag_ScaleType == 0)
-                        {
-                            // Log scale: each of the 10 divisions spans flag_Scale squared plus 1 dB,
-                            // so flag_Scale 3 gives 10 dB per division.
-                            ValueY = _TopdBm - i * (_SpePara.flag_Scale * _SpePara.flag_Scale + 1);
-                        }
-                        else
-                        {
-                            // Linear scale: labels split 100 dB below the top evenly in volts, then
-                            // convert back to dBm.
-                            minValue = CDATACOVER.ConverUnitValue(_TopdBm, EDATAUNIT.dBm, EDATAUNIT.V);
-                            maxValue = CDATACOVER.ConverUnitValue(_TopdBm - 100, EDATAUNIT.dBm, EDATAUNIT.V);
-                            Step = (minValue - maxValue) / 10;
-
-                            ValueY = minValue - i * Step;
-                            ValueY = CDATACOVER.ConverUnitValue(ValueY, EDATAUNIT.V, EDATAUNIT.dBm);
-                        }
-
-                        //最终显示在本地的值的单位均为dBm，需要转换成当前单位
-                        ValueY = CDATACOVER.ConverUnitValue(_SpePara.ReturnPSDValue(ValueY), EDATAUNIT.dBm, _SpePara.CYUnit);
-                        switch (_SpePara.CYUnit)
-                        {
-                            case EDATAUNIT.dBm:
-                            case EDATAUNIT.dBmV:
-                            case EDATAUNIT.dBuV:
-                                strY = ValueY.ToString("0.00");
-                                break;
-                            case EDATAUNIT.W:
-                            case EDATAUNIT.V:
-                                strY = CDATACOVER.ShortDataLevel(ValueY);
-                                break;
-                        }
-                        // Label i sits 13 pixels above the i-th horizontal grid line.
-                        tCanvas.DrawString(strY, fnt, tBrush, _TraceRect.X + 3, _TraceRect.Y - 13 + i * _TraceRect.Height / 10);
-                    }
-
-                    double ValueX;
-                    double stepX;
-                    string strUnit;
-                    string strFormat;
-                    //时域状态下
-                    if (_SpePara.Span == 0)
-                    {
-                        ValueX = 0;
-                        stepX = _SpePara.SwpTime / 10;
-                        strUnit = "s";
-                        strFormat = ".000000";
-                    }
-                    else
-                    {
-                        ValueX = _SpePara.StartFreq;
-                        stepX = _SpePara.Span / 10;
-                        strUnit = "Hz";
-                        strFormat = "0";
-                    }
-
-                    // The two-column grids and print preview leave out the x-axis labels.
-                    if (_GraphGrid != eMonitorGrid.Fixed2C1R && _GraphGrid != eMonitorGrid.Fixed2C2R &&!_DisplayInPrintReview)
-                    {
-                        for (int i = 0; i < 11; i++)
-                        {
-                            strY = (ValueX + i * stepX).ToString(strFormat) + strUnit;
-                            // Shifts each label left by about half its text width so it centres on its
-                            // grid line.
-                            tCanvas.DrawString(strY, fnt, tBrush, _TraceRect.X + i * (_TraceRect.Width / 10) - ((strY.Length / 2 - 1) * 8), _TraceRect.Bottom + 2);
-                        }
-                    }
-                    tBrush.Dispose();
-                }
-                catch
-                {
-                    return false;
-                }
+            //确定是否具备绘图条件
+            if (!_Visible)
                 return true;
+            if (_Bland)
+                return true;
+             Font fnt = new Font("Tahoma", 8);
+            //开始绘制实际的轨迹
+            try
+            {
+                Pen pen = new Pen(_Color);
+                // Tension 0 draws straight segments between the points.
+                tCanvas.DrawCurve(pen, _Points, 0f);
+                pen.Dispose();
+
+                SolidBrush tBrush;
+                if (_DisplayInPrintReview)
+                {
+                    tBrush = new SolidBrush(Color.Black);
+                }
+                else
+                {
+                    tBrush = new SolidBrush(Color.White);
+                }
+
+                double ValueY;
+                String strY = "";
+
+                double minValue;
+                double maxValue;
+                double Step;
+                //左边边计量坐标
+                for (int i = 1; i < 11; i++)
+                {
+                    if (_SpePara.flag_ScaleType == 0)
+                    {
+                        // Log scale: each of the 10 divisions spans flag_Scale squared plus 1 dB,
+                        // so flag_Scale 3 gives 10 dB per division.
+                        ValueY = _TopdBm - i * (_SpePara.flag_Scale * _SpePara.flag_Scale + 1);
+                    }
+                    else
+                    {
+                        // Linear scale: labels split 100 dB below the top evenly in volts, then
+                        // convert back to dBm.
+                        minValue = CDATACOVER.ConverUnitValue(_TopdBm, EDATAUNIT.dBm, EDATAUNIT.V);
+                        maxValue = CDATACOVER.ConverUnitValue(_TopdBm - 100, EDATAUNIT.dBm, EDATAUNIT.V);
+                        Step = (minValue - maxValue) / 10;
+
+                        ValueY = minValue - i * Step;
+                        ValueY = CDATACOVER.ConverUnitValue(ValueY, EDATAUNIT.V, EDATAUNIT.dBm);
+                    }
+
+                    //最终显示在本地的值的单位均为dBm，需要转换成当前单位
+                    ValueY = CDATACOVER.ConverUnitValue(_SpePara.ReturnPSDValue(ValueY), EDATAUNIT.dBm, _SpePara.CYUnit);
+                    switch (_SpePara.CYUnit)
+                    {
+                        case EDATAUNIT.dBm:
+                        case EDATAUNIT.dBmV:
+                        case EDATAUNIT.dBuV:
+                            strY = ValueY.ToString("0.00");
+                            break;
+                        case EDATAUNIT.W:
+                        case EDATAUNIT.V:
+                            strY = CDATACOVER.ShortDataLevel(ValueY);
+                            break;
+                    }
+                    // Label i sits 13 pixels above the i-th horizontal grid line.
+                    tCanvas.DrawString(strY, fnt, tBrush, _TraceRect.X + 3, _TraceRect.Y - 13 + i * _TraceRect.Height / 10);
+                }
+
+                double ValueX;
+                double stepX;
+                string strUnit;
+                string strFormat;
+                //时域状态下
+                if (_SpePara.Span == 0)
+                {
+                    ValueX = 0;
+                    stepX = _SpePara.SwpTime / 10;
+                    strUnit = "s";
+                    strFormat = ".000000";
+                }
+                else
+                {
+                    ValueX = _SpePara.StartFreq;
+                    stepX = _SpePara.Span / 10;
+                    strUnit = "Hz";
+                    strFormat = "0";
+                }
+
+                // The two-column grids and print preview leave out the x-axis labels.
+                if (_GraphGrid != eMonitorGrid.Fixed2C1R && _GraphGrid != eMonitorGrid.Fixed2C2R &&!_DisplayInPrintReview)
+                {
+                    for (int i = 0; i < 11; i++)
+                    {
+                        strY = (ValueX + i * stepX).ToString(strFormat) + strUnit;
+                        // Shifts each label left by about half its text width so it centres on its
+                        // grid line.
+                        tCanvas.DrawString(strY, fnt, tBrush, _TraceRect.X + i * (_TraceRect.Width / 10) - ((strY.Length / 2 - 1) * 8), _TraceRect.Bottom + 2);
+                    }
+                }
+                tBrush.Dispose();
+                fnt.Dispose();
             }
+            catch
+            {
+                return false;
+            }
+            return true;
         }
 
         public cInstrumentPara SpePara

@@ -668,6 +668,11 @@ namespace StandIn
                     tPick = Pick(arg, tTypes);
                     if (tPick >= 0) _AvgType = (byte)tPick;
                 }
+                else if (Is(h, "AVERage:TYPE:AUTO", out n))
+                {
+                    // Auto averaging picks log power.
+                    if (On(arg)) _AvgType = 0;
+                }
                 else if (Is(h, "AVERage:TRACe#:COUNt", out n) && n >= 1 && n <= 4)
                 {
                     if (query) return _Traces[n - 1]._AvgSet.ToString(IC);
