@@ -894,9 +894,10 @@ namespace Agilent.N9340B.STK
         /// <param name="tFilePath">files path</param>
         private void ReadDataFromFile(string tFilePath)
         {
+            BinaryReader _SR = null;
             try
             {
-                BinaryReader _SR = new BinaryReader(new FileStream(tFilePath,
+                _SR = new BinaryReader(new FileStream(tFilePath,
                                             FileMode.Open,
                                             FileAccess.Read,
                                             FileShare.None));
@@ -1068,6 +1069,11 @@ namespace Agilent.N9340B.STK
             }
             catch
             {
+                // A short or damaged file must not stay open and locked.
+                if (_SR != null)
+                {
+                    _SR.Close();
+                }
                 MessageBox.Show("Open file fault,check again please.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Stop);
             }
         }
@@ -1479,8 +1485,9 @@ namespace Agilent.N9340B.STK
         /// </summary>
         public void PlayBackStop()
         {
-            // Abort cannot act on a suspended thread, so a paused playback is resumed first.
-            if (_ThreadPlayback.ThreadState == ThreadState.Suspended)  //A paused thread is in the Suspended state
+            // Abort cannot act on a suspended thread, so a paused playback is resumed first. A
+            // thread paused while sleeping also carries WaitSleepJoin, so the Suspended bits are tested.
+            if (0 != (_ThreadPlayback.ThreadState & (ThreadState.Suspended | ThreadState.SuspendRequested)))
             {
                 _ThreadPlayback.Resume();
             }
@@ -1536,7 +1543,10 @@ namespace Agilent.N9340B.STK
         {
             try
             {
-                tCanvas.FillRectangle(new SolidBrush(Color.Black), _DisplayRect);
+                using (SolidBrush tBrush = new SolidBrush(Color.Black))
+                {
+                    tCanvas.FillRectangle(tBrush, _DisplayRect);
+                }
 
                 // Only graph 0 is painted, which matches the single-graph layout forced in
                 // AssignRegion.
@@ -1659,6 +1669,11 @@ namespace Agilent.N9340B.STK
                 // nothing to close here.
                 if (_flag_Monitor == true)
                 {
+                    // Abort fails on suspended threads, so a paused monitor is resumed first.
+                    if (false == _SCPIQueue.Insertable)
+                    {
+                        this.Run();
+                    }
                     _ThreadSCPI.Abort();
                     _ThreadComm.Abort();
                     
@@ -2047,10 +2062,12 @@ namespace Agilent.N9340B.STK
                 if (_SpectrogramPara.frameCount >= this._SaveFilePara.frameNum)
                 {
                     // The monitor and query threads are suspended so that no frame is added while
-                    // the spectrogram is written and cleared. Unlike Pause, the lock is not taken
-                    // first.
+                    // the spectrogram is written and cleared. As in Pause, the lock is taken first,
+                    // so the monitor thread stops between two queue items.
                     _SCPIQueue.Insertable = false;      //First SCPI queue suspended
+                    Monitor.Enter(tMonitorThreadComm);  //Wait until the current SCPI has been handled
                     _ThreadComm.Suspend();				//Pause the thread comm
+                    Monitor.Exit(tMonitorThreadComm);
                     _ThreadSCPI.Suspend();				//Pause the thread SCPI
 
                     string tFileName;
@@ -2068,7 +2085,9 @@ namespace Agilent.N9340B.STK
             }
             catch
             {
-
+                // A failed save must not leave monitoring halted: Run reopens the queue and
+                // resumes the suspended threads.
+                this.Run();
             }
         }
 
@@ -2090,7 +2109,9 @@ namespace Agilent.N9340B.STK
                 if (tTimeSpan.TotalSeconds > _SaveFilePara.timeSpan.totalSeconds)
                 {
                     _SCPIQueue.Insertable = false;      //First SCPI queue suspended
+                    Monitor.Enter(tMonitorThreadComm);  //Wait until the current SCPI has been handled
                     _ThreadComm.Suspend();				//Pause the thread comm
+                    Monitor.Exit(tMonitorThreadComm);
                     _ThreadSCPI.Suspend();				//Pause the thread SCPI
 
                     string tFileName;
@@ -2109,6 +2130,9 @@ namespace Agilent.N9340B.STK
             }
             catch
             {
+                // A failed save must not leave monitoring halted: Run reopens the queue and
+                // resumes the suspended threads.
+                this.Run();
             }
         }
 
@@ -2128,7 +2152,9 @@ namespace Agilent.N9340B.STK
                 if ((Math.Abs(tTimeSpan.TotalSeconds) < 2) && (!this._timePointSavedFlag))
                 {
                     _SCPIQueue.Insertable = false;      //First SCPI queue suspended
+                    Monitor.Enter(tMonitorThreadComm);  //Wait until the current SCPI has been handled
                     _ThreadComm.Suspend();				//Pause the thread comm
+                    Monitor.Exit(tMonitorThreadComm);
                     _ThreadSCPI.Suspend();				//Pause the thread SCPI
 
                     string tFileName;
@@ -2142,7 +2168,12 @@ namespace Agilent.N9340B.STK
                     this._timePointSavedFlag = true;
                 }
             }
-            catch { }
+            catch
+            {
+                // A failed save must not leave monitoring halted: Run reopens the queue and
+                // resumes the suspended threads.
+                this.Run();
+            }
         }
 
         /// <summary>
@@ -2330,6 +2361,7 @@ namespace Agilent.N9340B.STK
             tDT.Rows.Add(tDT.NewRow());
             tIndex++;
             tDT.Rows.Add(tDT.NewRow());
+            tIndex++;
             tDT.Rows[tIndex][0] = "Start Freq.";
             tDT.Rows[tIndex][1] = _SpePara.StartFreq.ToString();
             tDT.Rows[tIndex][2] = "Stop Freq.";
@@ -2345,6 +2377,7 @@ namespace Agilent.N9340B.STK
             tDT.Rows.Add(tDT.NewRow());
             tIndex++;
             tDT.Rows.Add(tDT.NewRow());
+            tIndex++;
             tDT.Rows[tIndex][0] = "RBW";
             tDT.Rows[tIndex][1] = _SpePara.RBW.ToString();
             tDT.Rows[tIndex][2] = "RBW Flag";

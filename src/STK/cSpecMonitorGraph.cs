@@ -1184,6 +1184,7 @@ namespace Agilent.N9340B.STK
                 {
                     p = new Pen(Color.FromArgb(50, 50, 50));
                     p.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
+                    p.Dispose();
                     p = new Pen(Color.DimGray, 2);
                     tCanvas.DrawRectangle(p, _TraceRect);
                     p.Dispose();
@@ -1249,12 +1250,17 @@ namespace Agilent.N9340B.STK
                 tCanvas.DrawString(tStr1 + _SpePara.CYUnit.ToString() + tStrPSD, _Font, tSolid, new Point(_ColorBarPosition.X + _ColorBarWidth + 5, _ColorBarPosition.Y - 4));
                 tCanvas.DrawString(tStr2 + _SpePara.CYUnit.ToString() + tStrPSD, _Font, tSolid, new Point(_ColorBarPosition.X + _ColorBarWidth + 5, _ColorBarPosition.Y - 4 + 98));
                 tCanvas.DrawString(tStr3 + _SpePara.CYUnit.ToString() + tStrPSD, _Font, tSolid, new Point(_ColorBarPosition.X + _ColorBarWidth + 5, _ColorBarPosition.Y - 4 + 198));
+                tSolid.Dispose();
 
                 //通信异常的处理
                 if (!_SpePara.flag_CMM)
                 {
                     SolidBrush tBrush = new SolidBrush(Color.Red);
-                    tCanvas.DrawString("Communication error,close current monitor and try again!", new Font("Tahoma", 10f, FontStyle.Bold), tBrush, _ChartRect.X + 10, _ChartRect.Y + 10);
+                    using (Font tFont = new Font("Tahoma", 10f, FontStyle.Bold))
+                    {
+                        tCanvas.DrawString("Communication error,close current monitor and try again!", tFont, tBrush, _ChartRect.X + 10, _ChartRect.Y + 10);
+                    }
+                    tBrush.Dispose();
                 }
 
                 //文本绘制draws, lines, labels

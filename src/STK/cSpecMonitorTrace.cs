@@ -85,6 +85,8 @@ namespace Agilent.N9340B.STK
         }
       
         private cSPEMarker[] _Markers;
+        // Guards _FrameList: the monitor thread rebuilds it while the UI thread paints it.
+        private object _FrameLock = new Object();
         public cSpecMonitorTrace(Color tColor, int tIndex)
         {
             _Color = tColor;
@@ -236,14 +238,14 @@ namespace Agilent.N9340B.STK
         {
             float verFactor, horFactor;
             int currentIndex;
-            object obj = new Object();
+            object obj = _FrameLock;
             verFactor = _SpecRect.Width / (float)(461);
             try
             {
                 if (!Monitor.TryEnter(obj, 1000))
                 {
-                    Monitor.Exit(obj);
                     MessageBox.Show("asdf1", "ooooooo11");
+                    return;
                 }
                 _FrameList.Clear();
                 int i = 0,j;
@@ -251,8 +253,8 @@ namespace Agilent.N9340B.STK
                 // the bottom of _SpecRect, so the newest frame sits on the bottom row.
                 for (j = _LastDispFrameIndex; j >= 0; j--)
                 {
-                    // Stops after Height + 1 frames, or earlier when frame 0 is reached.
-                    if (i > _SpecRect.Height)
+                    // Stops after Height frames, or earlier when frame 0 is reached.
+                    if (i >= _SpecRect.Height)
                     {
                         break;
                     }
@@ -356,11 +358,11 @@ namespace Agilent.N9340B.STK
             {
                 return true;
             }
-            object obj = new Object();
+            object obj = _FrameLock;
             if (!Monitor.TryEnter(obj, 1000))
             {
                 MessageBox.Show("asdf", "ooooooo");
-                Monitor.Exit(obj);
+                return false;
             }
             if (_viewType != eSpecViewType.TraceOnly)
             {
@@ -373,6 +375,8 @@ namespace Agilent.N9340B.STK
                 {
                     if (0 == _FrameList.Count)
                     {
+                        bm.UnlockBits(bmpData);
+                        bm.Dispose();
                         Monitor.Exit(obj);
                         return true;
                     }
@@ -396,12 +400,14 @@ namespace Agilent.N9340B.STK
                     }
                     // The bits must be unlocked before DrawImage can use the bitmap.
                     bm.UnlockBits(bmpData);
+                    bmpData = null;
                     tCanvas.DrawImage(bm, 0, 0);
                     bm.Dispose();
                 }
                 catch 
                 {
-                    bm.UnlockBits(bmpData);
+                    if (bmpData != null)
+                        bm.UnlockBits(bmpData);
                     bm.Dispose();
                     Monitor.Exit(obj);
                     return false;

@@ -65,6 +65,76 @@ namespace App.Tests
             return tSpe;
         }
 
+        /// <summary>
+        /// A waterfall of plain frames drawn in red, scrolled to its newest frame.
+        /// </summary>
+        static cSpecMonitorTrace Waterfall(int tFrames, Rectangle tRect)
+        {
+            cSPEPara tSpe = new cSPEPara();
+            for (int i = 0; i < tFrames; i++)
+            {
+                tSpe.frame.Add(new cSPEFramePara());
+                tSpe.frameCount++;
+            }
+            Color[] tColors = new Color[100];
+            for (int i = 0; i < 100; i++)
+            {
+                tColors[i] = Color.Red;
+            }
+            cSpecMonitorTrace tTrace = new cSpecMonitorTrace(Color.Yellow, 0);
+            tTrace.ColorTable = tColors;
+            tTrace.Bland = false;
+            tTrace.ViewType = eSpecViewType.SpecOnly;
+            tTrace.AdjustPointsList(tRect, tRect, ref tSpe, new cSPEMarker[] { new cSPEMarker(), new cSPEMarker() });
+            tTrace.LastDispFrameIndex = tFrames - 1;
+            return tTrace;
+        }
+
+        [Fact]
+        public void WaterfallWithMoreFramesThanRowsStaysInsideItsArea()
+        {
+            Rectangle tRect = new Rectangle(10, 10, 50, 20);
+            cSpecMonitorTrace tTrace = Waterfall(40, tRect);
+            using (Bitmap tBmp = new Bitmap(100, 100))
+            using (Graphics tCanvas = Graphics.FromImage(tBmp))
+            {
+                tCanvas.Clear(Color.White);
+                Assert.True(tTrace.OnPaint(tCanvas));
+                Assert.Equal(Color.Red.ToArgb(), tBmp.GetPixel(30, tRect.Top).ToArgb());
+                Assert.Equal(Color.Red.ToArgb(), tBmp.GetPixel(30, tRect.Bottom - 1).ToArgb());
+                Assert.Equal(Color.White.ToArgb(), tBmp.GetPixel(30, tRect.Top - 1).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void WaterfallPaintsWhileItsFramesAreRebuilt()
+        {
+            cSpecMonitorTrace tTrace = Waterfall(300, new Rectangle(10, 10, 460, 200));
+            // The monitor thread rebuilds the frame list for each new frame while the window paints.
+            Thread tRebuild = new Thread(() =>
+            {
+                Stopwatch tRun = Stopwatch.StartNew();
+                while (tRun.Elapsed.TotalSeconds < 2)
+                {
+                    tTrace.LastDispFrameIndex = 299;
+                    Thread.Sleep(1);
+                }
+            });
+            tRebuild.Start();
+            bool tPainted = true;
+            using (Bitmap tBmp = new Bitmap(500, 250))
+            using (Graphics tCanvas = Graphics.FromImage(tBmp))
+            {
+                while (tRebuild.IsAlive && tPainted)
+                {
+                    tPainted = tTrace.OnPaint(tCanvas);
+                    Thread.Sleep(20);
+                }
+            }
+            tRebuild.Join();
+            Assert.True(tPainted);
+        }
+
         [Fact]
         public void FramesGrowWithTheStandInTrace()
         {
