@@ -1057,6 +1057,7 @@ namespace Agilent.N9340B.STK
             tDT.Rows.Add(tDT.NewRow()); // new row
             tIndex++;
             tDT.Rows.Add(tDT.NewRow()); // new row
+            tIndex++;
             tDT.Rows[tIndex][0] = "Start Freq.";
             tDT.Rows[tIndex][1] = _SpePara.StartFreq.ToString();
             tDT.Rows[tIndex][2] = "Stop Freq.";
@@ -1076,6 +1077,7 @@ namespace Agilent.N9340B.STK
             tDT.Rows.Add(tDT.NewRow()); // new row
             tIndex++;
             tDT.Rows.Add(tDT.NewRow()); // new row
+            tIndex++;
             tDT.Rows[tIndex][0] = "RBW";
             tDT.Rows[tIndex][1] = _SpePara.RBW.ToString();
             tDT.Rows[tIndex][2] = "RBW Flag";

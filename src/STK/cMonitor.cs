@@ -1200,6 +1200,7 @@ namespace Agilent.N9340B.STK
             tTable.Rows.Add(tTable.NewRow());
             rowv++;
             tTable.Rows.Add(tTable.NewRow());
+            rowv++;
             tTable.Rows[rowv][0] = "Start Freq.";
             tTable.Rows[rowv][1] = _SpePara.StartFreq.ToString();
             tTable.Rows[rowv][2] = "Stop Freq.";
@@ -1219,6 +1220,7 @@ namespace Agilent.N9340B.STK
             tTable.Rows.Add(tTable.NewRow());
             rowv++;
             tTable.Rows.Add(tTable.NewRow());
+            rowv++;
             tTable.Rows[rowv][0] = "RBW";
             tTable.Rows[rowv][1] = _SpePara.RBW.ToString();
             tTable.Rows[rowv][2] = "RBW Flag";
