@@ -29,12 +29,12 @@ namespace Agilent.N9340B.STK
 
         private ushort _YPoints = 350;
 
-        private cMonitorGraph [] _Graphs = new cMonitorGraph[4];
-        private cMonitorGraphPara[] _GraphPara = new cMonitorGraphPara[4];
-        private cTraceDatas[] _Traces = new cTraceDatas[4];
-        private cTracePara[] _TrcPara = new cTracePara[4];
-        private cMarkerData[] _Markers = new cMarkerData[6];
-        private cMarkerPara[] _MkrPara = new cMarkerPara[6];
+        private cMonitorGraph [] _Graphs = new cMonitorGraph[GRAPH_NUM];
+        private cMonitorGraphPara[] _GraphPara = new cMonitorGraphPara[GRAPH_NUM];
+        private cTraceDatas[] _Traces = new cTraceDatas[_TRACEN_NUM];
+        private cTracePara[] _TrcPara = new cTracePara[_TRACEN_NUM];
+        private cMarkerData[] _Markers = new cMarkerData[_MARKER_NUM];
+        private cMarkerPara[] _MkrPara = new cMarkerPara[_MARKER_NUM];
         private cInstrumentPara _SpePara= new cInstrumentPara();
         private cDeviceInfo _DeviceInfo=new cDeviceInfo();
 
@@ -338,7 +338,7 @@ namespace Agilent.N9340B.STK
 
         private void AdjustMarker()
         {
-            for (int i = 0; i < 6; i++)
+            for (int i = 0; i < _MARKER_NUM; i++)
             {
                 if (1 == _MkrPara[i]._flag_DeltaOn)      
                 {
@@ -528,7 +528,7 @@ namespace Agilent.N9340B.STK
 
                 brDataFile.BaseStream.Position = 1280;
 
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < _MARKER_NUM; i++)
                 {
                     // Each marker record is 48 bytes. Every UInt16 position is followed by 2 pad
                     // bytes, and 1 pad byte precedes the four flags, with 2 more after them.
@@ -585,7 +585,7 @@ namespace Agilent.N9340B.STK
 
                 // Noise markers are recomputed here only after all trace data has been read,
                 // because marker_noise reads the trace values.
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < _MARKER_NUM; i++)
                 {
                     if (2 == _MkrPara[i]._flag_Mode)
                     {
@@ -909,7 +909,7 @@ namespace Agilent.N9340B.STK
                                     _MkrPara[5]._flag_Mode = buffer[51];
                                     _MkrPara[5]._flag_Trace = buffer[52];
                                     
-                                    for (int i = 0; i < 6; i++)
+                                    for (int i = 0; i < _MARKER_NUM; i++)
                                     {
                                         if (_MkrPara[i]._flag_Mode > 2)
                                         {
@@ -977,7 +977,7 @@ namespace Agilent.N9340B.STK
                                     // The dBm copies are taken before AdjustMarker converts
                                     // MakerYValue into the display unit. They are what ReCalcMarkY
                                     // later uses for screen positions.
-                                    for (int i = 0; i < 6; i++)
+                                    for (int i = 0; i < _MARKER_NUM; i++)
                                     {
                                         _Markers[i]._MakerYValuedBm = _Markers[i]._MakerYValue;
                                         _Markers[i]._DeltaYValuedBm = _Markers[i]._DeltaYValue;
