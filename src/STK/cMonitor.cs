@@ -424,7 +424,7 @@ namespace Agilent.N9340B.STK
                 brDataFile.BaseStream.Position = 256;
 
                 // The file holds one TraceHalf value, and it is shared by all four traces.
-                _TrcPara[0]._TraceHalf =(byte) brDataFile.ReadByte();
+                _TrcPara[0]._TraceHalf = brDataFile.ReadByte();
                 _TrcPara[1]._TraceHalf = _TrcPara[0]._TraceHalf;
                 _TrcPara[2]._TraceHalf = _TrcPara[0]._TraceHalf;
                 _TrcPara[3]._TraceHalf = _TrcPara[0]._TraceHalf;
