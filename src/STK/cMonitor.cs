@@ -1954,15 +1954,13 @@ namespace Agilent.N9340B.STK
         public void SetMarkerFreq(int tMarkerIndex , double tFreq)
         {
             int mrki = tMarkerIndex - 1;
-            UInt16 pos = 0;
             for (int i = 0; i < _DATA_NUM; i++)
             {
                 if (tFreq <= _Traces[_MkrPara[mrki]._flag_Trace]._TraceXData[i])
                 {
                     _MkrPara[mrki]._flag_MarkerOn = 1;
 
-                    pos = (UInt16)i;
-                    _Markers[mrki]._MakerX = pos;
+                    _Markers[mrki]._MakerX = (UInt16)i;
                     _Markers[mrki]._MakerXValue = _Traces[_MkrPara[mrki]._flag_Trace]._TraceXData[i];
                     _Markers[mrki]._MakerYValue = _Traces[_MkrPara[mrki]._flag_Trace]._TraceYData[_Markers[mrki]._MakerX];
                     _Markers[mrki]._MakerYValuedBm = _Markers[mrki]._MakerYValue;
