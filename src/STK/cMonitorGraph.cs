@@ -317,7 +317,7 @@ namespace Agilent.N9340B.STK
          // Example: ref -20 dBm, 7 points/dB and a -30 dBm sample give 70.
          if (tYValue > ypoints)
          {
-            tYValue = (Int16)ypoints;
+            tYValue = ypoints;
          }
          else if (tYValue < 0)
          {
