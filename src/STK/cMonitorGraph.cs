@@ -385,7 +385,7 @@ namespace Agilent.N9340B.STK
          tRefLevelY = _SpePara.RefLeveldBm + _SpePara.RefOffset; //计算参考电平
 
          //根据采样点数生成曲线数据
-         for (int i = 0; i < 461; i++)
+         for (int i = 0; i < cTraceDatas._DATA_NUM; i++)
          {
             tTraceData._TraceXY[i] = GetYAxis(tTraceData._TraceYData[i], tRefLevelY, tCoeffY, _SpePara.flag_ScaleType, _YPoints);
          }
