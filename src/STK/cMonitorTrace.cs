@@ -15,7 +15,7 @@ namespace Agilent.N9340B.STK
         /// Fixed at 461 points, matching the 461 samples read from the trace data in
         /// AdjustPointsList.
         /// </summary>
-        private Point[] _Points = new Point[461];
+        private Point[] _Points = new Point[cTraceDatas._DATA_NUM];
         private bool _Visible = true;
         /// <summary>
         /// Starts true, so nothing is drawn until the Bland setter clears it.
@@ -41,7 +41,7 @@ namespace Agilent.N9340B.STK
         {
             _Color = tColor;
             _Index = tIndex;
-            for (int i = 0; i < 461; i++)
+            for (int i = 0; i < cTraceDatas._DATA_NUM; i++)
             {
                 _Points[i] = new Point(0, 0);
             }
@@ -75,7 +75,7 @@ namespace Agilent.N9340B.STK
             int tmpY;
             _TraceRect = tRect;
             float ySc = (float)tRect.Height / 351;
-            for (int i = 0; i < 461; i++)
+            for (int i = 0; i < cTraceDatas._DATA_NUM; i++)
             {
                 _Points[i].X = (int)(xSc * i) + tRect.X;
                 tmpY = (int)tTraceData._TraceXY[i];
