@@ -78,7 +78,7 @@ namespace Agilent.N9340B.STK
             for (int i = 0; i < cTraceDatas._DATA_NUM; i++)
             {
                 _Points[i].X = (int)(xSc * i) + tRect.X;
-                tmpY = (int)tTraceData._TraceXY[i];
+                tmpY = tTraceData._TraceXY[i];
                 // Values above 351 are clamped so the curve cannot fall below the bottom of the
                 // rectangle.
                 if(tmpY > 351)
