@@ -571,9 +571,9 @@ namespace Agilent.N9340B.STK
 			}
 			// Load sets every selection while _Flag_LoadOk is still false, so the change handlers
 			// return early and no commands go out. CurrentMarker is 1-based, so it must be 1 to 6.
-			comboBox2.SelectedIndex = (int)(_Spectrum.CurrentMarker - 1);
-			comboBox3.SelectedIndex = (int)_MkrPara[_Spectrum.CurrentMarker - 1]._flag_Mode;
-			comboBox4.SelectedIndex = (int)_MkrPara[_Spectrum.CurrentMarker - 1]._flag_Trace;
+			comboBox2.SelectedIndex = _Spectrum.CurrentMarker - 1;
+			comboBox3.SelectedIndex = _MkrPara[_Spectrum.CurrentMarker - 1]._flag_Mode;
+			comboBox4.SelectedIndex = _MkrPara[_Spectrum.CurrentMarker - 1]._flag_Trace;
 			_SelectMarker = comboBox2.SelectedIndex + 1;
 			// These controls have no trace-view branch in their handlers, so they are disabled
 			// here.
@@ -600,8 +600,8 @@ namespace Agilent.N9340B.STK
 			// _Flag_UIUP makes the mode and trace handlers skip sending, so showing the new
 			// marker's stored settings does not resend them.
 			_Flag_UIUP = true;
-			comboBox3.SelectedIndex = (int)_MkrPara[_SelectMarker - 1]._flag_Mode;
-			comboBox4.SelectedIndex = (int)_MkrPara[_SelectMarker - 1]._flag_Trace;
+			comboBox3.SelectedIndex = _MkrPara[_SelectMarker - 1]._flag_Mode;
+			comboBox4.SelectedIndex = _MkrPara[_SelectMarker - 1]._flag_Trace;
 			_Flag_UIUP = false;
 		}
 
