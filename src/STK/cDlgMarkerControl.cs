@@ -518,12 +518,10 @@ namespace Agilent.N9340B.STK
 						TempFreq = Convert.ToDouble(TempFreq.ToString("0"));
 						break;
 					case 1:
-						double tTempFreq = TempFreq * 1000;
-						TempFreq = Convert.ToDouble(tTempFreq.ToString("0"));
+						TempFreq = Convert.ToDouble((TempFreq * 1000).ToString("0"));
 						break;
 					case 2:
-						double tTempFreq1 = TempFreq * (1000 * 1000);
-						TempFreq = Convert.ToDouble(tTempFreq1.ToString("0"));
+						TempFreq = Convert.ToDouble((TempFreq * (1000 * 1000)).ToString("0"));
 						break;
 					case 3:
 						// 1000 * 1000 * 1000 is 1e9, which fits in int before it is widened by the
