@@ -431,7 +431,7 @@ namespace Agilent.N9340B.STK
 			if (_Flag_TraceView)
 			{
 				// Markers are numbered 1 to 6, matching _MARK_NUM.
-				for (int i = 1; i <= 6; i++)
+				for (int i = 1; i <= _MARK_NUM; i++)
 				{
 					_Spectrum.SetMarkerState(i, 0);
 				}
