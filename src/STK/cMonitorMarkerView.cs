@@ -220,10 +220,10 @@ namespace Agilent.N9340B.STK
         {
             // The "/Hz" suffix goes only onto normal and counter levels. Delta readouts show a
             // plain difference, and noise readouts carry their own fixed "dBm/Hz" unit.
-            string strTemp = "";
+            string strPSD = "";
             if (_SpePara.flag_PSD == 1)
             {
-                strTemp = "/Hz";
+                strPSD = "/Hz";
             }
 
             // A marker counts as on only when the flag equals 1 exactly. Any other value takes the
@@ -291,16 +291,16 @@ namespace Agilent.N9340B.STK
                                         // Log units go through ReturnPSDValue and are printed with
                                         // two decimals. The enum name itself is the unit text, so
                                         // renaming an EDATAUNIT member changes what is shown.
-                                        _Labels[2].Text = _SpePara.ReturnPSDValue(_MarkersData[0]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[2].Text = _SpePara.ReturnPSDValue(_MarkersData[0]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.W:
                                         // Linear units are converted with the target unit passed
                                         // in explicitly, then scaled for display by DataLevel.
                                         // Their unit text also comes from the enum name.
-                                        _Labels[2].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[0]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[2].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[0]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.V:
-                                        _Labels[2].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[0]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[2].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[0]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                 }
                             }
@@ -316,13 +316,13 @@ namespace Agilent.N9340B.STK
                                     case EDATAUNIT.dBm:
                                     case EDATAUNIT.dBmV:
                                     case EDATAUNIT.dBuV:
-                                        _Labels[2].Text = _SpePara.ReturnPSDValue(_MarkersData[0]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[2].Text = _SpePara.ReturnPSDValue(_MarkersData[0]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.W:
-                                        _Labels[2].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[0]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[2].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[0]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.V:
-                                        _Labels[2].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[0]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[2].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[0]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                 }
                             }
@@ -404,13 +404,13 @@ namespace Agilent.N9340B.STK
                                     case EDATAUNIT.dBm:
                                     case EDATAUNIT.dBmV:
                                     case EDATAUNIT.dBuV:
-                                        _Labels[5].Text = _SpePara.ReturnPSDValue(_MarkersData[1]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[5].Text = _SpePara.ReturnPSDValue(_MarkersData[1]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.W:
-                                        _Labels[5].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[1]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[5].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[1]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.V:
-                                        _Labels[5].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[1]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[5].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[1]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                 }
                             }
@@ -424,13 +424,13 @@ namespace Agilent.N9340B.STK
                                     case EDATAUNIT.dBm:
                                     case EDATAUNIT.dBmV:
                                     case EDATAUNIT.dBuV:
-                                        _Labels[5].Text = _SpePara.ReturnPSDValue(_MarkersData[1]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[5].Text = _SpePara.ReturnPSDValue(_MarkersData[1]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.W:
-                                        _Labels[5].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[1]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[5].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[1]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.V:
-                                        _Labels[5].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[1]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[5].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[1]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                 }
                             }
@@ -508,13 +508,13 @@ namespace Agilent.N9340B.STK
                                     case EDATAUNIT.dBm:
                                     case EDATAUNIT.dBmV:
                                     case EDATAUNIT.dBuV:
-                                        _Labels[8].Text = _SpePara.ReturnPSDValue(_MarkersData[2]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[8].Text = _SpePara.ReturnPSDValue(_MarkersData[2]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.W:
-                                        _Labels[8].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[2]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[8].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[2]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.V:
-                                        _Labels[8].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[2]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[8].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[2]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                 }
                             }
@@ -528,13 +528,13 @@ namespace Agilent.N9340B.STK
                                     case EDATAUNIT.dBm:
                                     case EDATAUNIT.dBmV:
                                     case EDATAUNIT.dBuV:
-                                        _Labels[8].Text = _SpePara.ReturnPSDValue(_MarkersData[2]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[8].Text = _SpePara.ReturnPSDValue(_MarkersData[2]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.W:
-                                        _Labels[8].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[2]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[8].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[2]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.V:
-                                        _Labels[8].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[2]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[8].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[2]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                 }
                             }
@@ -611,13 +611,13 @@ namespace Agilent.N9340B.STK
                                     case EDATAUNIT.dBm:
                                     case EDATAUNIT.dBmV:
                                     case EDATAUNIT.dBuV:
-                                        _Labels[11].Text = _SpePara.ReturnPSDValue(_MarkersData[3]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[11].Text = _SpePara.ReturnPSDValue(_MarkersData[3]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.W:
-                                        _Labels[11].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[3]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[11].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[3]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.V:
-                                        _Labels[11].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[3]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[11].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[3]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                 }
                             }
@@ -631,13 +631,13 @@ namespace Agilent.N9340B.STK
                                     case EDATAUNIT.dBm:
                                     case EDATAUNIT.dBmV:
                                     case EDATAUNIT.dBuV:
-                                        _Labels[11].Text = _SpePara.ReturnPSDValue(_MarkersData[3]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[11].Text = _SpePara.ReturnPSDValue(_MarkersData[3]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.W:
-                                        _Labels[11].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[3]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[11].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[3]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.V:
-                                        _Labels[11].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[3]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[11].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[3]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                 }
                             }
@@ -714,13 +714,13 @@ namespace Agilent.N9340B.STK
                                     case EDATAUNIT.dBm:
                                     case EDATAUNIT.dBmV:
                                     case EDATAUNIT.dBuV:
-                                        _Labels[14].Text = _SpePara.ReturnPSDValue(_MarkersData[4]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[14].Text = _SpePara.ReturnPSDValue(_MarkersData[4]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.W:
-                                        _Labels[14].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[4]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[14].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[4]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.V:
-                                        _Labels[14].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[4]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[14].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[4]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                 }
                             }
@@ -734,13 +734,13 @@ namespace Agilent.N9340B.STK
                                     case EDATAUNIT.dBm:
                                     case EDATAUNIT.dBmV:
                                     case EDATAUNIT.dBuV:
-                                        _Labels[14].Text = _SpePara.ReturnPSDValue(_MarkersData[4]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[14].Text = _SpePara.ReturnPSDValue(_MarkersData[4]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.W:
-                                        _Labels[14].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[4]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[14].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[4]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.V:
-                                        _Labels[14].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[4]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[14].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[4]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                 }
                             }
@@ -817,13 +817,13 @@ namespace Agilent.N9340B.STK
                                     case EDATAUNIT.dBm:
                                     case EDATAUNIT.dBmV:
                                     case EDATAUNIT.dBuV:
-                                        _Labels[17].Text = _SpePara.ReturnPSDValue(_MarkersData[5]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[17].Text = _SpePara.ReturnPSDValue(_MarkersData[5]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.W:
-                                        _Labels[17].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[5]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[17].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[5]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.V:
-                                        _Labels[17].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[5]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[17].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[5]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                 }
                             }
@@ -837,13 +837,13 @@ namespace Agilent.N9340B.STK
                                     case EDATAUNIT.dBm:
                                     case EDATAUNIT.dBmV:
                                     case EDATAUNIT.dBuV:
-                                        _Labels[17].Text = _SpePara.ReturnPSDValue(_MarkersData[5]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[17].Text = _SpePara.ReturnPSDValue(_MarkersData[5]._MakerYValue).ToString("0.00") + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.W:
-                                        _Labels[17].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[5]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[17].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[5]._MakerYValue, EDATAUNIT.W)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                     case EDATAUNIT.V:
-                                        _Labels[17].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[5]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strTemp;
+                                        _Labels[17].Text = CDATACOVER.DataLevel(_SpePara.ReturnLinUnitPSDValue(_MarkersData[5]._MakerYValue, EDATAUNIT.V)) + _SpePara.CYUnit.ToString() + strPSD;
                                         break;
                                 }
                             }
