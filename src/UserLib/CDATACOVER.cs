@@ -122,46 +122,46 @@ namespace Agilent.N9340B.UserLib
         /// </summary>
         public static string DataLevelEx(double tValue)
         {
-            string postfix = "";
+            string sign = "";
             if (tValue < 0)
             {
-                postfix = "-";
+                sign = "-";
                 tValue = -tValue;
             }
             if (tValue >= 1000000000000)
             {
-                return postfix + tValue.ToString("0.000e+00");
+                return sign + tValue.ToString("0.000e+00");
             }
             else if (tValue >= 1000000000 && tValue < 1000000000000)
             {
-                return postfix + tValue.ToString("0 000 000 000");
+                return sign + tValue.ToString("0 000 000 000");
             }
             else if (tValue >= 1000000 && tValue < 1000000000)
             {
-                return postfix + tValue.ToString("0 000 000");
+                return sign + tValue.ToString("0 000 000");
             }
             else if (tValue >= 1000 && tValue < 1000000)
             {
-                return postfix + tValue.ToString("0 000");
+                return sign + tValue.ToString("0 000");
             }
             else if (tValue >= 1 && tValue < 1000)
             {
-                return postfix + tValue.ToString("0");
+                return sign + tValue.ToString("0");
             }
             else if (tValue >= 0.001 && tValue < 1)
             {
-                return postfix + tValue.ToString("0.000");
+                return sign + tValue.ToString("0.000");
             }
             else if (tValue >= 0.000001 && tValue < 0.001)
             {
                 // The value is shown as a plain fraction, so 0.0000123 gives "0.000 012".
-                return postfix + tValue.ToString("0.000 000");
+                return sign + tValue.ToString("0.000 000");
             }
             else if (tValue > 0 && tValue < 0.000001)
             {
                 // The "e-" pattern writes the exponent sign only when it is negative, so 5e-8
                 // gives "5.000e-08".
-                return postfix + tValue.ToString("0.000e-00");
+                return sign + tValue.ToString("0.000e-00");
             }
             else return "0";
         }
