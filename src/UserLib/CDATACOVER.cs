@@ -26,43 +26,35 @@ namespace Agilent.N9340B.UserLib
             }
             else if (tValue >= 1000000000 && tValue < 1000000000000)
             {
-                var data = tValue / 1000000000;
-                return data.ToString("0.00") + "G";
+                return (tValue / 1000000000).ToString("0.00") + "G";
             }
             else if (tValue >= 1000000 && tValue < 1000000000)
             {
-                var data = tValue / 1000000;
-                return data.ToString("0.00") + "M";
+                return (tValue / 1000000).ToString("0.00") + "M";
             }
             else if (tValue >= 1000 && tValue < 1000000)
             {
-                var data = tValue / 1000;
-                return data.ToString("0.00") + "k";
+                return (tValue / 1000).ToString("0.00") + "k";
             }
             else if (tValue >= 1 && tValue < 1000)
             {
-                var data = tValue / 1;
-                return data.ToString("0.00");
+                return (tValue / 1).ToString("0.00");
             }
             else if (tValue >= 0.001 && tValue < 1)
             {
-                var data = tValue / 0.001;
-                return data.ToString("0.00") + "m";
+                return (tValue / 0.001).ToString("0.00") + "m";
             }
             else if (tValue >= 0.000001 && tValue < 0.001)
             {
-                var data = tValue / 0.000001;
-                return data.ToString("0.00") + "u";
+                return (tValue / 0.000001).ToString("0.00") + "u";
             }
             else if (tValue >= 0.000000001 && tValue < 0.000001)
             {
-                var data = tValue / 0.000000001;
-                return data.ToString("0.00") + "n";
+                return (tValue / 0.000000001).ToString("0.00") + "n";
             }
             else if (tValue < 0.000000001)
             {
-                var data = tValue / 0.000000001;
-                return data.ToString("0.000e+00") + "n";
+                return (tValue / 0.000000001).ToString("0.000e+00") + "n";
             }
             else return (tValue / 1000).ToString("0.00");
         }
@@ -80,38 +72,31 @@ namespace Agilent.N9340B.UserLib
             }
             else if (tValue >= 1000000000 && tValue < 1000000000000)
             {
-                var data = tValue / 1000000000;
-                return data.ToString("0.00") + "G";
+                return (tValue / 1000000000).ToString("0.00") + "G";
             }
             else if (tValue >= 1000000 && tValue < 1000000000)
             {
-                var data = tValue / 1000000;
-                return data.ToString("0.00") + "M";
+                return (tValue / 1000000).ToString("0.00") + "M";
             }
             else if (tValue >= 1000 && tValue < 1000000)
             {
-                var data = tValue / 1000;
-                return data.ToString("0.00") + "k";
+                return (tValue / 1000).ToString("0.00") + "k";
             }
             else if (tValue >= 1 && tValue < 1000)
             {
-                var data = tValue / 1;
-                return data.ToString("0.00");
+                return (tValue / 1).ToString("0.00");
             }
             else if (tValue >= 0.001 && tValue < 1)
             {
-                var data = tValue / 0.001;
-                return data.ToString("0.00") + "m";
+                return (tValue / 0.001).ToString("0.00") + "m";
             }
             else if (tValue >= 0.000001 && tValue < 0.001)
             {
-                var data = tValue / 0.000001;
-                return data.ToString("0.00") + "u";
+                return (tValue / 0.000001).ToString("0.00") + "u";
             }
             else if (tValue < 0.000001)
             {
-                var data = tValue / 0.000000001;
-                return data.ToString("0.00") + "n";
+                return (tValue / 0.000000001).ToString("0.00") + "n";
             }
             else return (tValue / 1000).ToString("0.00");
         }
