@@ -613,7 +613,7 @@ namespace Agilent.N9340B.STK
         {
             double std_dev = 1.066;
             int mrpanwidth = 22;
-            int pipi = 11;
+            int halfwidth = 11;
             int j, k;
             double nsum, dpower;
             float [] meannoise = new float[4];
@@ -622,15 +622,15 @@ namespace Agilent.N9340B.STK
             meannoise[2] = 1.05F;
             meannoise[3] = 1.05F;
 
-            // The noise window spans 23 points, pipi on each side of the marker. Near either edge
+            // The noise window spans 23 points, halfwidth on each side of the marker. Near either edge
             // it is clamped to stay inside 0..460. For example, mrkloc 5 gives j=0, k=22, and
             // mrkloc 455 gives j=438, k=460.
-            j = mrkloc - pipi; k = mrkloc + pipi;
-            if (mrkloc <= pipi)
+            j = mrkloc - halfwidth; k = mrkloc + halfwidth;
+            if (mrkloc <= halfwidth)
             {
                 j = 0; k = mrpanwidth;
             }
-            if (mrkloc >= 460 - pipi)
+            if (mrkloc >= 460 - halfwidth)
             {
                 j = 460 - mrpanwidth; k = 460;
             }
