@@ -2086,8 +2086,8 @@ namespace Agilent.N9340B.STK
         /// </summary>
         public void GetDeviceInfo()
         {
-            string ddstr = SCPI.StdSCPI("*IDN?", _VIDeviceID, true);
-            string []devi = ddstr.Split(','); 
+            string idnstr = SCPI.StdSCPI("*IDN?", _VIDeviceID, true);
+            string []devi = idnstr.Split(','); 
             _DeviceInfo._ModuleStr = devi[1];
             _DeviceInfo._VerStr = devi[3];
             string[] tempstr = _DeviceInfo._VerStr.Split('.');
