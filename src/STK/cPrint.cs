@@ -301,9 +301,9 @@ namespace Agilent.N9340B.STK
         public void ShowPrintDialog()
         {
             N9340B.UserLib.CWINFROMPRINT PrintDialog = new N9340B.UserLib.CWINFROMPRINT(_PrintDoc);
-            PrintDialog.OnPrintPage += new N9340B.UserLib.PrintPageDelegate(PrintPageEventHandler);
+            PrintDialog.OnPrintPage += new PrintPageEventHandler(PrintPageEventHandler);
             PrintDialog.ShowPrintDialog();
-            PrintDialog.OnPrintPage -= new N9340B.UserLib.PrintPageDelegate(PrintPageEventHandler);          
+            PrintDialog.OnPrintPage -= new PrintPageEventHandler(PrintPageEventHandler);          
         }
         /// <summary>
         /// Call this before each print or preview so numbering restarts at 1, the print time is
@@ -507,9 +507,9 @@ namespace Agilent.N9340B.STK
             // afterwards, so later runs do not draw each page twice.
             _PrintDoc.DocumentName = tDocName;
             N9340B.UserLib.CWINFROMPRINT PrintDialog = new N9340B.UserLib.CWINFROMPRINT(_PrintDoc);
-            PrintDialog.OnPrintPage += new N9340B.UserLib.PrintPageDelegate(PrintPageEventHandler);            
+            PrintDialog.OnPrintPage += new PrintPageEventHandler(PrintPageEventHandler);            
             PrintDialog.ShowPrintPreviewDialog();
-            PrintDialog.OnPrintPage -= new N9340B.UserLib.PrintPageDelegate(PrintPageEventHandler);
+            PrintDialog.OnPrintPage -= new PrintPageEventHandler(PrintPageEventHandler);
             
         }
         #endregion

@@ -13,7 +13,7 @@ namespace Agilent.N9340B.UserLib
     {
         private PrintDocument _PrintDoc;
 
-        public event PrintPageDelegate OnPrintPage;
+        public event PrintPageEventHandler OnPrintPage;
 
         public CWINFROMPRINT(PrintDocument tPrintDoc)
         {
