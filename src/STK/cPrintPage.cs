@@ -132,7 +132,7 @@ namespace Agilent.N9340B.STK
         {
             try
             {
-                SizeF ef1;
+                SizeF tTextSize;
                 this._PageGraphic.Dispose();
                 if (this._PageBMP != null)
                 {
@@ -147,13 +147,13 @@ namespace Agilent.N9340B.STK
                 // Measurements after this point use the new bitmap's resolution, so the "Sample"
                 // height sets the band sizes in that device's units.
                 this._PageGraphic = System.Drawing.Graphics.FromImage(this._PageBMP);
-                ef1 = this._PageGraphic.MeasureString("Sample", this._PrintFont);
+                tTextSize = this._PageGraphic.MeasureString("Sample", this._PrintFont);
                 this._PageLayout._PageBody._Rect = this._PageSetting._MarginRect;
                 this._PageLayout._PageHeader._Rect.Width = this._PageLayout._PageBody._Rect.Width;
                 // The header is two and a half text lines high plus 3 pixels. For example, a
                 // measured height of 14.5 gives (15.5 * 2.5) = 38.75, truncated to 38, plus 3 =
                 // 41.
-                this._PageLayout._PageHeader._Rect.Height = (int)((ef1.Height + 1f) * 2.5) + 3;
+                this._PageLayout._PageHeader._Rect.Height = (int)((tTextSize.Height + 1f) * 2.5) + 3;
                 this._PageLayout._PageHeader._Rect.X = this._PageLayout._PageBody._Rect.X;
                 // The header's Y lies above the margin top. If the top margin is smaller than the
                 // header height, the header is drawn partly off the page.
@@ -162,7 +162,7 @@ namespace Agilent.N9340B.STK
                 // The cast applies before the multiplication, unlike in the header. A height of
                 // 14.5 gives (int)15.5 = 15, then 15 * 3 + 3 = 48, which is room for three footer
                 // lines.
-                this._PageLayout._PageFooter._Rect.Height = (int)(ef1.Height + 1f) * 3 + 3;
+                this._PageLayout._PageFooter._Rect.Height = (int)(tTextSize.Height + 1f) * 3 + 3;
                 this._PageLayout._PageFooter._Rect.X = this._PageLayout._PageBody._Rect.X;
                 this._PageLayout._PageFooter._Rect.Y = this._PageLayout._PageBody._Rect.Bottom + 1;
 
@@ -204,10 +204,10 @@ namespace Agilent.N9340B.STK
         /// </summary>
         private void OnPageHeaderLayout()
         {
-            SizeF ef1 = new SizeF(0f, 0f);
-            ef1 = this._PageGraphic.MeasureString(this._PageLayout._PageHeader._Text, this._PrintFont);
-            this._PageLayout._PageHeader._TextRect.Width = (int)ef1.Width;
-            this._PageLayout._PageHeader._TextRect.Height = (int)ef1.Height;
+            SizeF tTextSize = new SizeF(0f, 0f);
+            tTextSize = this._PageGraphic.MeasureString(this._PageLayout._PageHeader._Text, this._PrintFont);
+            this._PageLayout._PageHeader._TextRect.Width = (int)tTextSize.Width;
+            this._PageLayout._PageHeader._TextRect.Height = (int)tTextSize.Height;
             if (this._PageLayout._PageHeader._flag_Logo)
             {
                 this._PageLayout._PageHeader._TextRect.X = this._PageLayout._PageHeader._Rect.Right - this._PageLayout._PageHeader._TextRect.Width - 2;
@@ -279,15 +279,15 @@ namespace Agilent.N9340B.STK
         /// </summary>
         private void OnPageFooterLayout()
         {
-            SizeF ef1 = new SizeF(0f, 0f);
-            ef1 = this._PageGraphic.MeasureString(this._PageLayout._PageFooter._OperatorName, this._PrintFont);
-            this._PageLayout._PageFooter._OperatorNameRect.Width = (int)ef1.Width;
-            this._PageLayout._PageFooter._OperatorNameRect.Height = (int)ef1.Height;
+            SizeF tTextSize = new SizeF(0f, 0f);
+            tTextSize = this._PageGraphic.MeasureString(this._PageLayout._PageFooter._OperatorName, this._PrintFont);
+            this._PageLayout._PageFooter._OperatorNameRect.Width = (int)tTextSize.Width;
+            this._PageLayout._PageFooter._OperatorNameRect.Height = (int)tTextSize.Height;
             this._PageLayout._PageFooter._OperatorNameRect.X = this._PageLayout._PageFooter._Rect.Left;
             this._PageLayout._PageFooter._OperatorNameRect.Y = this._PageLayout._PageFooter._Rect.Top + 2;
-            ef1 = this._PageGraphic.MeasureString(this._PageLayout._PageFooter._PrintDateTime, this._PrintFont);
-            this._PageLayout._PageFooter._PrintDataTimeRect.Width = (int)ef1.Width;
-            this._PageLayout._PageFooter._PrintDataTimeRect.Height = (int)ef1.Height;
+            tTextSize = this._PageGraphic.MeasureString(this._PageLayout._PageFooter._PrintDateTime, this._PrintFont);
+            this._PageLayout._PageFooter._PrintDataTimeRect.Width = (int)tTextSize.Width;
+            this._PageLayout._PageFooter._PrintDataTimeRect.Height = (int)tTextSize.Height;
             this._PageLayout._PageFooter._PrintDataTimeRect.X = this._PageLayout._PageFooter._Rect.Left;
             if (this._PageLayout._PageFooter._flag_OperatorName)
             {
@@ -299,16 +299,16 @@ namespace Agilent.N9340B.STK
             {
                 this._PageLayout._PageFooter._PrintDataTimeRect.Y = this._PageLayout._PageFooter._Rect.Top + 2;
             }
-            ef1 = this._PageGraphic.MeasureString(this._PageLayout._PageFooter._ConfirmSign, this._PrintFont);
-            this._PageLayout._PageFooter._ConfirmSignRect.Width = (int)ef1.Width;
-            this._PageLayout._PageFooter._ConfirmSignRect.Height = (int)ef1.Height;
+            tTextSize = this._PageGraphic.MeasureString(this._PageLayout._PageFooter._ConfirmSign, this._PrintFont);
+            this._PageLayout._PageFooter._ConfirmSignRect.Width = (int)tTextSize.Width;
+            this._PageLayout._PageFooter._ConfirmSignRect.Height = (int)tTextSize.Height;
             this._PageLayout._PageFooter._ConfirmSignRect.X = (this._PageLayout._PageFooter._Rect.Left + (this._PageLayout._PageFooter._Rect.Width / 2)) + 15;
             if (this._PageLayout._PageFooter._flag_OperatorName && this._PageLayout._PageFooter._flag_PrintDateTime)
             {
                 // When both left-hand lines are shown, the signature is centred against that
                 // two-line block. (2h - h) / 2 puts it about half a line below the top. For h =
                 // 14.9 this gives (29 - 14) / 2 = 7.
-                this._PageLayout._PageFooter._ConfirmSignRect.Y = this._PageLayout._PageFooter._Rect.Top + (((int)(ef1.Height * 2f) - this._PageLayout._PageFooter._ConfirmSignRect.Height) / 2);
+                this._PageLayout._PageFooter._ConfirmSignRect.Y = this._PageLayout._PageFooter._Rect.Top + (((int)(tTextSize.Height * 2f) - this._PageLayout._PageFooter._ConfirmSignRect.Height) / 2);
             }
             else
             {
@@ -316,9 +316,9 @@ namespace Agilent.N9340B.STK
             }
             // The page number is measured with the text that was set before this pass, so changing
             // PageNumber needs another layout pass to re-centre it.
-            ef1 = this._PageGraphic.MeasureString(this._PageLayout._PageFooter._PageNumber, this._PrintFont);
-            this._PageLayout._PageFooter._PageNumberRect.Width = (int)ef1.Width;
-            this._PageLayout._PageFooter._PageNumberRect.Height = (int)ef1.Height;
+            tTextSize = this._PageGraphic.MeasureString(this._PageLayout._PageFooter._PageNumber, this._PrintFont);
+            this._PageLayout._PageFooter._PageNumberRect.Width = (int)tTextSize.Width;
+            this._PageLayout._PageFooter._PageNumberRect.Height = (int)tTextSize.Height;
             this._PageLayout._PageFooter._PageNumberRect.X = this._PageLayout._PageFooter._Rect.Left + ((this._PageLayout._PageFooter._Rect.Width - this._PageLayout._PageFooter._PageNumberRect.Width) / 2);
             if (this._PageLayout._PageFooter._flag_OperatorName && this._PageLayout._PageFooter._flag_PrintDateTime)
             {
@@ -329,7 +329,7 @@ namespace Agilent.N9340B.STK
             }
             else
             {
-                this._PageLayout._PageFooter._PageNumberRect.Y = (this._PageLayout._PageFooter._Rect.Top + ((int)ef1.Height)) + 2;
+                this._PageLayout._PageFooter._PageNumberRect.Y = (this._PageLayout._PageFooter._Rect.Top + ((int)tTextSize.Height)) + 2;
             }
             SolidBrush brush1 = new SolidBrush(System.Drawing.Color.White);
             this._PageGraphic.FillRectangle(brush1, this._PageLayout._PageFooter._Rect);
@@ -370,10 +370,10 @@ namespace Agilent.N9340B.STK
         /// </summary>
         private void OnPageBodyLayout()
         {
-            SizeF ef1 = new SizeF(0f, 0f);
-            ef1 = this._PageGraphic.MeasureString(this._PageLayout._PageBody._Theme, this._ThemeFont);
-            this._PageLayout._PageBody._ThemeRect.Width = (int)ef1.Width;
-            this._PageLayout._PageBody._ThemeRect.Height = (int)ef1.Height;
+            SizeF tTextSize = new SizeF(0f, 0f);
+            tTextSize = this._PageGraphic.MeasureString(this._PageLayout._PageBody._Theme, this._ThemeFont);
+            this._PageLayout._PageBody._ThemeRect.Width = (int)tTextSize.Width;
+            this._PageLayout._PageBody._ThemeRect.Height = (int)tTextSize.Height;
             this._PageLayout._PageBody._ThemeRect.X = this._PageLayout._PageBody._Rect.Left + ((this._PageLayout._PageBody._Rect.Width - this._PageLayout._PageBody._ThemeRect.Width) / 2);
             this._PageLayout._PageBody._ThemeRect.Y = this._PageLayout._PageBody._Rect.Top;
             if (this._PageLayout._PageBody._flag_Theme)
