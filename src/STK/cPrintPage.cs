@@ -244,8 +244,8 @@ namespace Agilent.N9340B.STK
             // 300x120 image in a 37-pixel-high slot gives a ratio of 120/37 ≈ 3.24 and a width of
             // (int)(300/3.24) = 92. A header height of 4 or less makes this height zero or
             // negative.
-            float num1 = ((float)this._PageLayout._PageHeader._LogoIMG.Height) / ((float)this._PageLayout._PageHeader._LogoRect.Height);
-            this._PageLayout._PageHeader._LogoRect.Width = (int)(this._PageLayout._PageHeader._LogoIMG.Width / num1);
+            float tScale = ((float)this._PageLayout._PageHeader._LogoIMG.Height) / ((float)this._PageLayout._PageHeader._LogoRect.Height);
+            this._PageLayout._PageHeader._LogoRect.Width = (int)(this._PageLayout._PageHeader._LogoIMG.Width / tScale);
             SolidBrush brush1 = new SolidBrush(System.Drawing.Color.White);
             this._PageGraphic.FillRectangle(brush1, this._PageLayout._PageHeader._Rect);
             brush1.Dispose();
