@@ -223,7 +223,7 @@ namespace Agilent.N9340B.STK
             // path fails, the path is replaced by a default logo under the application folder, and
             // that replacement is kept for later passes. If the default also fails, the exception
             // reaches OnPageLayout. The image of the previous pass is released once a new one loads.
-            System.Drawing.Image image1 = this._PageLayout._PageHeader._LogoIMG;
+            System.Drawing.Image tOldLogo = this._PageLayout._PageHeader._LogoIMG;
             try
             {
                 this._PageLayout._PageHeader._LogoIMG = Image.FromFile(this._PageLayout._PageHeader._LogoPath);
@@ -233,9 +233,9 @@ namespace Agilent.N9340B.STK
                 this._PageLayout._PageHeader._LogoPath = System.IO.Path.Combine(cSystem._ApplicatinPath, "LOGO", "Keysight.jpg");
                 this._PageLayout._PageHeader._LogoIMG = Image.FromFile(this._PageLayout._PageHeader._LogoPath);
             }
-            if (image1 != null)
+            if (tOldLogo != null)
             {
-                image1.Dispose();
+                tOldLogo.Dispose();
             }
             this._PageLayout._PageHeader._LogoRect.Height = this._PageLayout._PageHeader._Rect.Height - 4;
             
