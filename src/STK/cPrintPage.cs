@@ -261,7 +261,7 @@ namespace Agilent.N9340B.STK
                 if (this._PageLayout._PageHeader._flag_Text)
                 {
                     brush1 = new SolidBrush(System.Drawing.Color.Black);
-                    this._PageGraphic.DrawString(this._PageLayout._PageHeader._Text, this._PrintFont, brush1, (float)(this._PageLayout._PageHeader._TextRect.X + 1), (float)this._PageLayout._PageHeader._TextRect.Y);
+                    this._PageGraphic.DrawString(this._PageLayout._PageHeader._Text, this._PrintFont, brush1, this._PageLayout._PageHeader._TextRect.X + 1, this._PageLayout._PageHeader._TextRect.Y);
                     brush1.Dispose();
                     brush1 = null;
                 }
@@ -344,19 +344,19 @@ namespace Agilent.N9340B.STK
                 brush1 = new SolidBrush(System.Drawing.Color.Black);
                 if (this._PageLayout._PageFooter._flag_OperatorName)
                 {
-                    this._PageGraphic.DrawString(this._PageLayout._PageFooter._OperatorName, this._PrintFont, brush1, (float)(this._PageLayout._PageFooter._OperatorNameRect.X + 1), (float)this._PageLayout._PageFooter._OperatorNameRect.Y);
+                    this._PageGraphic.DrawString(this._PageLayout._PageFooter._OperatorName, this._PrintFont, brush1, this._PageLayout._PageFooter._OperatorNameRect.X + 1, this._PageLayout._PageFooter._OperatorNameRect.Y);
                 }
                 if (this._PageLayout._PageFooter._flag_PrintDateTime)
                 {
-                    this._PageGraphic.DrawString(this._PageLayout._PageFooter._PrintDateTime, this._PrintFont, brush1, (float)(this._PageLayout._PageFooter._PrintDataTimeRect.X + 1), (float)this._PageLayout._PageFooter._PrintDataTimeRect.Y);
+                    this._PageGraphic.DrawString(this._PageLayout._PageFooter._PrintDateTime, this._PrintFont, brush1, this._PageLayout._PageFooter._PrintDataTimeRect.X + 1, this._PageLayout._PageFooter._PrintDataTimeRect.Y);
                 }
                 if (this._PageLayout._PageFooter._flag_ConfirmSign)
                 {
-                    this._PageGraphic.DrawString(this._PageLayout._PageFooter._ConfirmSign, this._PrintFont, brush1, (float)(this._PageLayout._PageFooter._ConfirmSignRect.X + 1), (float)this._PageLayout._PageFooter._ConfirmSignRect.Y);
+                    this._PageGraphic.DrawString(this._PageLayout._PageFooter._ConfirmSign, this._PrintFont, brush1, this._PageLayout._PageFooter._ConfirmSignRect.X + 1, this._PageLayout._PageFooter._ConfirmSignRect.Y);
                 }
                 if (this._PageLayout._PageFooter._flag_PageNumber)
                 {
-                    this._PageGraphic.DrawString(this._PageLayout._PageFooter._PageNumber, this._PrintFont, brush1, (float)(this._PageLayout._PageFooter._PageNumberRect.X + 1), (float)this._PageLayout._PageFooter._PageNumberRect.Y);
+                    this._PageGraphic.DrawString(this._PageLayout._PageFooter._PageNumber, this._PrintFont, brush1, this._PageLayout._PageFooter._PageNumberRect.X + 1, this._PageLayout._PageFooter._PageNumberRect.Y);
                 }
                 brush1.Dispose();
                 brush1 = null;
@@ -515,7 +515,7 @@ namespace Agilent.N9340B.STK
             if (this._PageLayout._PageBody._flag_Theme)
             {
                 brush1 = new SolidBrush(System.Drawing.Color.Black);
-                this._PageGraphic.DrawString(this._PageLayout._PageBody._Theme, this._ThemeFont, brush1, (float)this._PageLayout._PageBody._ThemeRect.X, (float)(this._PageLayout._PageBody._ThemeRect.Y + 2));
+                this._PageGraphic.DrawString(this._PageLayout._PageBody._Theme, this._ThemeFont, brush1, this._PageLayout._PageBody._ThemeRect.X, this._PageLayout._PageBody._ThemeRect.Y + 2);
                 brush1.Dispose();
                 brush1 = null;
             }
