@@ -54,6 +54,24 @@ using System;
            AFSK_EYE
        }
 
+       /// <summary>
+       /// Selects amplitude or frequency modulation; the values 0 and 1 are fixed.
+       /// </summary>
+       public enum eAFMType
+       {
+           AM = 0,
+           FM = 1
+       }
+
+       /// <summary>
+       /// Selects ASK or FSK keying; the values 0 and 1 are fixed.
+       /// </summary>
+       public enum eAFSKType
+       {
+           ASK = 0,
+           FSK = 1
+       }
+
        public enum ePrintType
        { 
            PrintGraph,//-----------------------------0 PrintGraph
