@@ -46,8 +46,7 @@ namespace Agilent.N9340B
                 return;
             }
             // Reached only when this is the only instance; Run blocks until the main form closes.
-            cFrmMain frmMain1 = new cFrmMain();
-            Application.Run(frmMain1);
+            Application.Run(new cFrmMain());
         }
     }
 }
