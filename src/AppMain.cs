@@ -19,16 +19,16 @@ namespace Agilent.N9340B
             // Counts processes with the same name, including this one, so a count above 1 means
             // another copy is running. Any unrelated program with the same process name also
             // counts.
-            System.Diagnostics.Process[] myProcess = System.Diagnostics.Process.GetProcesses();
+            System.Diagnostics.Process[] allProcesses = System.Diagnostics.Process.GetProcesses();
             string currentProcessName = System.Diagnostics.Process.GetCurrentProcess().ProcessName;
 
             int processCount = 0;
-            for (int i = 0; i < myProcess.Length; i++)
+            for (int i = 0; i < allProcesses.Length; i++)
             {
                 // compare current process name with all process one by one
                 try
                 {
-                    if (currentProcessName == myProcess[i].ProcessName)
+                    if (currentProcessName == allProcesses[i].ProcessName)
                     {
                         processCount++;
                     }
