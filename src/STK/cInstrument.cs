@@ -98,14 +98,14 @@ namespace Agilent.N9340B.STK
 
                     // The prefix is joined to the query, e.g. ":MEAS:SPEC:" + "ALL?" gives
                     // ":MEAS:SPEC:ALL?".
-                    string tTemp = SCPI.StdSCPI( tWhichReg + "ALL?", tSpa, true );
+                    string tAllReply = SCPI.StdSCPI( tWhichReg + "ALL?", tSpa, true );
                     VI.CloseResMag( tSpa );
                     VI.CloseResMag( tRM );
                     #endregion
 
                     #region Upload variables
                     // A reply of "ERROR" means no spectrogram measurement, so no window opens.
-                    if( tTemp != "ERROR" )
+                    if( tAllReply != "ERROR" )
                     {
                         cFrmSpecMonitor tFrmIST = new cFrmSpecMonitor( _MDIParentForm, tAdrList.VIDeviceAddress, tWhichReg );                        
                         tFrmIST.Show();
