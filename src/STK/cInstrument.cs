@@ -83,8 +83,8 @@ namespace Agilent.N9340B.STK
                             Thread.Sleep( 1200 );
                         }
 
-                        string szBuffer = SCPI.StdSCPI( "INST:MEAS?", tSpa, true );
-                        if( szBuffer != "SPEC" )
+                        string tMeas = SCPI.StdSCPI( "INST:MEAS?", tSpa, true );
+                        if( tMeas != "SPEC" )
                         {
                             SCPI.StdSCPI( "INST:MEAS SPEC", tSpa, false );
                             Thread.Sleep(1200);
