@@ -901,7 +901,7 @@ namespace Agilent.N9340B.STK
 						}
 						
 						//convert process
-						int num =0;
+						int tExportCount =0;
 						ExportProgress tPgBar=new ExportProgress();
 						// No progress bar is shown for spectrograms. The checks below test
 						// oldFileType 7 for the same case, so the two tests must stay in step.
@@ -925,7 +925,7 @@ namespace Agilent.N9340B.STK
 							//convert
 							if(cFileHandle.ConvertFile(Name, tSavePath, tFileType, tAddHeadFlag))
 							{
-								num++;
+								tExportCount++;
 							}
 							if(oldFileType!=7)
 							{
@@ -938,16 +938,16 @@ namespace Agilent.N9340B.STK
 							tPgBar.Close();
 						}
 
-						if (num>0)
+						if (tExportCount>0)
 						{
 							String info="Export completed, ";
-							if(num==1)
+							if(tExportCount==1)
 							{
-								info=info+num.ToString()+" file exported!";
+								info=info+tExportCount.ToString()+" file exported!";
 							}
 							else
 							{
-								info=info+num.ToString()+" files exported!";
+								info=info+tExportCount.ToString()+" files exported!";
 							}
 							MessageBox.Show(info,"Information！");
 						}
@@ -1287,7 +1287,7 @@ namespace Agilent.N9340B.STK
 
 				if(DialogResult.OK==tFDlg.ShowDialog())
 				{
-					int num=0;
+					int tExportCount=0;
 					foreach(string Name in tODlg.FileNames)
 					{
 						string tSaveFileName=Path.GetFileNameWithoutExtension(Name);
@@ -1314,18 +1314,18 @@ namespace Agilent.N9340B.STK
 						//读并且写
 						if((true==tN9340Lim.readN9340Lim(Name))&&(true==tN9340Lim.writeESALim(tSavePath)))
 						{
-							num++;
+							tExportCount++;
 						}
 					}
-					// num counts only files that were both read and written, so skipped files are
+					// tExportCount counts only files that were both read and written, so skipped files are
 					// left out of the total.
-					if(num>1)
+					if(tExportCount>1)
 					{
-						MessageBox.Show(num.ToString()+" files exported successfully!","OK!");
+						MessageBox.Show(tExportCount.ToString()+" files exported successfully!","OK!");
 					}
 					else
 					{
-						MessageBox.Show(num.ToString()+" file exported successfully!","OK!");
+						MessageBox.Show(tExportCount.ToString()+" file exported successfully!","OK!");
 					}
 
 				}
