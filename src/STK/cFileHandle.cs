@@ -1385,7 +1385,7 @@ namespace Agilent.N9340B.STK
 					}
 					   //记录文件名、最后一次修改时间，以便后期按时间排序
 					#region 获取源文件名与修改时间并排序
-					int a=tODlg.FileNames.Length;
+					int tFileCount=tODlg.FileNames.Length;
 					sFileInfo[] tFiles=new sFileInfo[tODlg.FileNames.Length];
 					int k=0;
 					foreach(string Name in tODlg.FileNames)
@@ -1397,9 +1397,9 @@ namespace Agilent.N9340B.STK
 					}
 
 					//每个文件分别按时间排序
-					for(int i=0;i<a;i++)
+					for(int i=0;i<tFileCount;i++)
 					{
-						for(int j=i+1;j<a;j++)
+						for(int j=i+1;j<tFileCount;j++)
 						{
 							if(System.DateTime.Compare(tFiles[i].FileModifyTime ,tFiles[j].FileModifyTime)>0)
 							{
