@@ -1403,8 +1403,7 @@ namespace Agilent.N9340B.STK
 						{
 							if(System.DateTime.Compare(tFiles[i].FileModifyTime ,tFiles[j].FileModifyTime)>0)
 							{
-								sFileInfo tFilePath=new sFileInfo();
-								tFilePath=tFiles[i];
+								sFileInfo tFilePath=tFiles[i];
 								tFiles[i]=tFiles[j];
 								tFiles[j]=tFilePath;
 							}
