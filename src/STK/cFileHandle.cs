@@ -1403,9 +1403,9 @@ namespace Agilent.N9340B.STK
 						{
 							if(System.DateTime.Compare(tFiles[i].FileModifyTime ,tFiles[j].FileModifyTime)>0)
 							{
-								sFileInfo tFilePath=tFiles[i];
+								sFileInfo tSwap=tFiles[i];
 								tFiles[i]=tFiles[j];
-								tFiles[j]=tFilePath;
+								tFiles[j]=tSwap;
 							}
 						}
 					}
