@@ -1458,10 +1458,10 @@ namespace Agilent.N9340B.STK
 							tFrameCount += tFrameNum;
 							tBR.BaseStream.Position=0x0400;
 							
-							ushort temp=tBR.ReadUInt16();
+							ushort tFrameMarker=tBR.ReadUInt16();
 							// Without the marker, frames start right at 0x400, so the stream is
 							// stepped back over the two bytes just read.
-							if(temp!=PATCH_FAILEDFLAG)
+							if(tFrameMarker!=PATCH_FAILEDFLAG)
 								tBR.BaseStream.Position=tBR.BaseStream.Position-0x0002;
 							//写所有文件的分帧
 							for(int tFrame=0;tFrame<tFrameNum;tFrame++)
@@ -1475,7 +1475,7 @@ namespace Agilent.N9340B.STK
 								tBW.Write(tBR.ReadByte());
 								tBW.Write(tBR.ReadByte());
 								tBW.Write(tBR.ReadByte());
-								if(temp==PATCH_FAILEDFLAG)
+								if(tFrameMarker==PATCH_FAILEDFLAG)
 									tBR.ReadByte();//compatible to old apply an align byte
 								for(int j=0;j<461;j++)
 								{
