@@ -324,27 +324,27 @@ namespace Agilent.N9340B.STK
 		{
 			string D=WIN32API.SystemNow();
 			byte[] D1;
-			byte[] D2;
+			byte[] tBCD;
 			
 			D1 = System.Text.Encoding.ASCII.GetBytes(D);
 			
-			D2=new byte[7];
+			tBCD=new byte[7];
 
 			// The year's low digit pair goes first, to match the decode in CheckFile. For ASCII
 			// '2' (0x32) and '4' (0x34): 0x32<<4 = 0x320, which the byte cast cuts to 0x20, and
 			// 0x20|0x04 = 0x24.
-			D2[0]=(byte)((D1[2]<<4)|(D1[3]&0x0f));
-			D2[1]=(byte)((D1[0]<<4)|(D1[1]&0x0f));
+			tBCD[0]=(byte)((D1[2]<<4)|(D1[3]&0x0f));
+			tBCD[1]=(byte)((D1[0]<<4)|(D1[1]&0x0f));
 
-			D2[2]=(byte)((D1[5]<<4)|(D1[6]&0x0f));
+			tBCD[2]=(byte)((D1[5]<<4)|(D1[6]&0x0f));
 			
-			D2[3]=(byte)((D1[8]<<4)|(D1[9]&0x0f));
+			tBCD[3]=(byte)((D1[8]<<4)|(D1[9]&0x0f));
 
-			D2[4]=(byte)((D1[11]<<4)|(D1[12]&0x0f));
-			D2[5]=(byte)((D1[14]<<4)|(D1[15]&0x0f));
-			D2[6]=(byte)((D1[17]<<4)|(D1[18]&0x0f));
+			tBCD[4]=(byte)((D1[11]<<4)|(D1[12]&0x0f));
+			tBCD[5]=(byte)((D1[14]<<4)|(D1[15]&0x0f));
+			tBCD[6]=(byte)((D1[17]<<4)|(D1[18]&0x0f));
 			
-			tBW.Write(D2);
+			tBW.Write(tBCD);
 		}
 	    /// <summary>
 	    /// Always writes exactly 10 bytes: a 3-letter mark padded with NULs. Types without a mark
