@@ -323,26 +323,26 @@ namespace Agilent.N9340B.STK
 		public static void WriteSaveDate(BinaryWriter tBW)
 		{
 			string D=WIN32API.SystemNow();
-			byte[] D1;
+			byte[] tChars;
 			byte[] tBCD;
 			
-			D1 = System.Text.Encoding.ASCII.GetBytes(D);
+			tChars = System.Text.Encoding.ASCII.GetBytes(D);
 			
 			tBCD=new byte[7];
 
 			// The year's low digit pair goes first, to match the decode in CheckFile. For ASCII
 			// '2' (0x32) and '4' (0x34): 0x32<<4 = 0x320, which the byte cast cuts to 0x20, and
 			// 0x20|0x04 = 0x24.
-			tBCD[0]=(byte)((D1[2]<<4)|(D1[3]&0x0f));
-			tBCD[1]=(byte)((D1[0]<<4)|(D1[1]&0x0f));
+			tBCD[0]=(byte)((tChars[2]<<4)|(tChars[3]&0x0f));
+			tBCD[1]=(byte)((tChars[0]<<4)|(tChars[1]&0x0f));
 
-			tBCD[2]=(byte)((D1[5]<<4)|(D1[6]&0x0f));
+			tBCD[2]=(byte)((tChars[5]<<4)|(tChars[6]&0x0f));
 			
-			tBCD[3]=(byte)((D1[8]<<4)|(D1[9]&0x0f));
+			tBCD[3]=(byte)((tChars[8]<<4)|(tChars[9]&0x0f));
 
-			tBCD[4]=(byte)((D1[11]<<4)|(D1[12]&0x0f));
-			tBCD[5]=(byte)((D1[14]<<4)|(D1[15]&0x0f));
-			tBCD[6]=(byte)((D1[17]<<4)|(D1[18]&0x0f));
+			tBCD[4]=(byte)((tChars[11]<<4)|(tChars[12]&0x0f));
+			tBCD[5]=(byte)((tChars[14]<<4)|(tChars[15]&0x0f));
+			tBCD[6]=(byte)((tChars[17]<<4)|(tChars[18]&0x0f));
 			
 			tBW.Write(tBCD);
 		}
