@@ -322,11 +322,11 @@ namespace Agilent.N9340B.STK
 		/// </summary>
 		public static void WriteSaveDate(BinaryWriter tBW)
 		{
-			string D=WIN32API.SystemNow();
+			string tNow=WIN32API.SystemNow();
 			byte[] tChars;
 			byte[] tBCD;
 			
-			tChars = System.Text.Encoding.ASCII.GetBytes(D);
+			tChars = System.Text.Encoding.ASCII.GetBytes(tNow);
 			
 			tBCD=new byte[7];
 
