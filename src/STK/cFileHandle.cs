@@ -1122,15 +1122,15 @@ namespace Agilent.N9340B.STK
 				//skip reserved bytes
 				tSpeBW.BaseStream.Position+=36;
 				
-				ushort tCHKSum=(ushort)PATCHCODE;
-				tSpeBW.Write(tCHKSum);
+				ushort tPatchCode=(ushort)PATCHCODE;
+				tSpeBW.Write(tPatchCode);
 				const double tGain=0.0;
 				tSpeBW.Write(tGain);
 
-				tSpeBW.Write(tCHKSum);
+				tSpeBW.Write(tPatchCode);
 				const byte SA_INST_MODE=0;
 				tSpeBW.Write(SA_INST_MODE);
-				tSpeBW.Write(tCHKSum);
+				tSpeBW.Write(tPatchCode);
 				tSpeBW.Write(tSpePara.flag_PSD);
 
 				#region write all spectrogram setting here
