@@ -1139,8 +1139,8 @@ namespace Agilent.N9340B.STK
 				tSpeBW.Write(tSpectrogram.UGIntervalFlag);
 				tSpeBW.Write(tSpectrogram.UGInterval);
 				tSpeBW.Write(tSpectrogram.frameSkip);
-				tSpeBW.Write((byte)tSpectrogram.paletteType);
-				tSpeBW.Write((byte)tSpectrogram.detectorType);
+				tSpeBW.Write(tSpectrogram.paletteType);
+				tSpeBW.Write(tSpectrogram.detectorType);
 				tSpeBW.Write(tSpectrogram.averageFlag);
 				tSpeBW.Write(tSpectrogram.averageNum);
 				tSpeBW.Write(tSpectrogram.averageCount);
@@ -1148,7 +1148,7 @@ namespace Agilent.N9340B.STK
 				// The 75-byte skip must land PATCHCODE at 0x25E. CombineSPEFile reads the frame
 				// count there as PATCHCODE followed by an Int32.
 				tSpeBW.BaseStream.Position+=75;
-				tSpeBW.Write((short)PATCHCODE);
+				tSpeBW.Write(PATCHCODE);
 			
 				tSpeBW.Write(tSpectrogram.frameCount);
 
