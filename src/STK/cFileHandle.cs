@@ -1195,7 +1195,7 @@ namespace Agilent.N9340B.STK
 					//align
 					tSpeBW.BaseStream.Position+=0x0001;
 					//write measure data             461points
-					for(int j=0;j<461;j++)
+					for(int j=0;j<cTraceDatas._DATA_NUM;j++)
 					{
 						tSpeBW.Write(tFrmPara.measValue[j]);
 					}		
@@ -1477,7 +1477,7 @@ namespace Agilent.N9340B.STK
 								tBW.Write(tBR.ReadByte());
 								if(tFrameMarker==PATCH_FAILEDFLAG)
 									tBR.ReadByte();//compatible to old apply an align byte
-								for(int j=0;j<461;j++)
+								for(int j=0;j<cTraceDatas._DATA_NUM;j++)
 								{
 									tBW.Write(tBR.ReadSingle());
 								}	
