@@ -875,11 +875,10 @@ namespace Agilent.N9340B.STK
 						return;
 					}
 
-					eFileType tFileType=(eFileType)0;
 					// The filter position is cast straight to eFileType. This relies on the enum
 					// values matching the filter order above: 1 = DAT and so on, 7 = SPE, 11 = all
 					// files.
-					tFileType=(eFileType)tODlg.FilterIndex;
+					eFileType tFileType=(eFileType)tODlg.FilterIndex;
 					oldFileType =tODlg.FilterIndex ;
 
 					tFDlg.Description="Please select the output folder!";
