@@ -903,7 +903,7 @@ namespace Agilent.N9340B.STK
 						int tExportCount =0;
 						ExportProgress tPgBar=new ExportProgress();
 						// No progress bar is shown for spectrograms. The checks below test
-						// oldFileType 7 for the same case, so the two tests must stay in step.
+						// oldFileType against SPE for the same case, so the two tests must stay in step.
 						if(tFileType != eFileType.SPE)
 						{
 							tPgBar.SetProgressBar(tODlg.FileNames.Length);
@@ -917,7 +917,7 @@ namespace Agilent.N9340B.STK
 							string tSavePath=tFDlg.SelectedPath+"\\"+tCSVName+".CSV";
 							// With the "all files" filter, the type of each file is taken from its
 							// extension.
-							if(oldFileType == 11)
+							if(oldFileType == (int)eFileType.ALL)
 							{
 								tFileType = getFileType(Name);
 							}
@@ -926,13 +926,13 @@ namespace Agilent.N9340B.STK
 							{
 								tExportCount++;
 							}
-							if(oldFileType!=7)
+							if(oldFileType!=(int)eFileType.SPE)
 							{
 								tPgBar.ProgressGo();
 							}
 						}
 
-						if(oldFileType!=7)
+						if(oldFileType!=(int)eFileType.SPE)
 						{
 							tPgBar.Close();
 						}
