@@ -766,7 +766,7 @@ namespace Agilent.N9340B.STK
                     // modes decides where each following trace begins.
                     if ((byte)eTraceModes.BLANK != _TrcPara[n]._TraceMode)
                     {
-                        for (int i = 0; i < 461; i++)
+                        for (int i = 0; i < cTraceDatas._DATA_NUM; i++)
                         {
                             _Traces[n]._TraceXData[i] = tBR.ReadDouble();
                             _Traces[n]._TraceYData[i] = tBR.ReadSingle();
@@ -790,7 +790,7 @@ namespace Agilent.N9340B.STK
                 {
                     if ((byte)eTraceModes.BLANK != _TrcPara[n]._TraceMode)
                     {
-                        for (int i = 0; i < 461; i++)
+                        for (int i = 0; i < cTraceDatas._DATA_NUM; i++)
                         {
                             // Spreads the 461 points evenly across the span. Example: StartFreq
                             // 1e9 and Span 4.6e6 put point 1 at 1.00001e9.
@@ -888,7 +888,7 @@ namespace Agilent.N9340B.STK
                     tBR.BaseStream.Position += 1;
                 }
 
-                for (int j = 0; j < 461; j++)
+                for (int j = 0; j < cTraceDatas._DATA_NUM; j++)
                 {
                     tmpFramePara.measValue[j] = tBR.ReadSingle();
                 }
@@ -910,7 +910,7 @@ namespace Agilent.N9340B.STK
             {
                 // A spectrogram row holds all 461 amplitudes of one frame, so the table needs that
                 // many columns. The header rows only fill the first columns.
-                ColumnsCount = 461;
+                ColumnsCount = cTraceDatas._DATA_NUM;
             }
             else if (_fileType == eFileType.DEM)
             {
@@ -1474,7 +1474,7 @@ namespace Agilent.N9340B.STK
         /// </summary>
         void StoreSATraceData()
         {
-            for (int i = 0; i < 461; i++)
+            for (int i = 0; i < cTraceDatas._DATA_NUM; i++)
             {
                 tDT.Rows.Add(tDT.NewRow()); // new row
                 tIndex++;
@@ -1588,7 +1588,7 @@ namespace Agilent.N9340B.STK
 
                 tDT.Rows.Add(tDT.NewRow()); // new row
                 tIndex++;
-                for (int j = 0; j < 461; j++)
+                for (int j = 0; j < cTraceDatas._DATA_NUM; j++)
                 {
                     tDT.Rows[tIndex][j] = _SpePara.ReturnPSDValue(((cSPEFramePara)_SpectrogramPara.frame[i]).measValue[j]).ToString("0.00");
                 }
@@ -2550,7 +2550,7 @@ namespace Agilent.N9340B.STK
                     _N9340LimPara.Offset = br.ReadDouble();
                 }
                 br.BaseStream.Position = 256;
-                for (int i = 0; i < 461; i++)
+                for (int i = 0; i < cN9340LimPara._POINT_NUM; i++)
                 {
                     _N9340LimPara.MSKPoints[i]._Amplitude = br.ReadDouble();
                     _N9340LimPara.MSKPoints[i]._Frequency = br.ReadDouble();
@@ -2928,7 +2928,7 @@ namespace Agilent.N9340B.STK
                 bw.Write(_N9340LimPara.XMode);
                 bw.Write(_N9340LimPara.Offset);
                 bw.BaseStream.Position = 256;
-                for (int i = 0; i < 461; i++)
+                for (int i = 0; i < cN9340LimPara._POINT_NUM; i++)
                 {
                     bw.Write(_N9340LimPara.MSKPoints[i]._Amplitude);
                     bw.Write(_N9340LimPara.MSKPoints[i]._Frequency);
