@@ -608,7 +608,7 @@ namespace Agilent.N9340B.STK
                 _TrcPara[n]._TraceDte = tBR.ReadByte();
                 _TrcPara[n]._TraceDteflag = tBR.ReadByte();
                 _TrcPara[n]._TraceVideoAvgValue = tBR.ReadUInt16();
-                _Traces[n]._AVGConut = (uint)tBR.ReadUInt16();
+                _Traces[n]._AVGConut = tBR.ReadUInt16();
                 _TrcPara[n]._TraceAvgflag= tBR.ReadByte();
                 tBR.BaseStream.Position += 1;
             }
