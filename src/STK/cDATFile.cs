@@ -2375,9 +2375,7 @@ namespace Agilent.N9340B.STK
 
         void addItem(string tName, byte tFlag, string tZeroStr, string tOneStr)
         {
-            String[] tstr;
-            tstr = new String[] { tZeroStr, tOneStr };
-            addItem(tName, tFlag, tstr);
+            addItem(tName, tFlag, new String[] { tZeroStr, tOneStr });
         }
 
         /// <summary>
@@ -2412,9 +2410,7 @@ namespace Agilent.N9340B.STK
 
         void addItem(string tName, ushort tFlag, string tZeroStr, string tOneStr)
         {
-            String[] tstr;
-            tstr = new String[] { tZeroStr, tOneStr };
-            addItem(tName, tFlag, tstr);
+            addItem(tName, tFlag, new String[] { tZeroStr, tOneStr });
         }
 
         void addItem(string tName, ushort tFlag, string[] tValues)
