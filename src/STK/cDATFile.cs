@@ -2130,7 +2130,7 @@ namespace Agilent.N9340B.STK
             newrow();
             addItem("Meas Parameters:", "");
 
-            string[] str, str1, str2, str3, str4, str5, str6;
+            string[] tEqLPFNames, str1, str2, str3, str4, str5, str6;
             switch (_DemFileType)
             {
                 case eDEMFileType.AFM:
@@ -2139,9 +2139,9 @@ namespace Agilent.N9340B.STK
                     addItem("IFBW Value", _AFMPara.S_FTIFBW, "0");
                     addItem("Auto IFBW Value", _AFMPara.R_FTAutoIFBW, "0");
                     addItem("EqLPF State", _AFMPara.S_U8EqLPFFlag, "Auto", "Man");
-                    str = new string[] { "Auto", "Off", "1/6 IFBW", "1/20 IFBW", "1/60 IFBW", "1/200 IFBW", "1/600 IFBW", "1/2000 IFBW" };
-                    addItem("Auto EqLPF Value", _AFMPara.R_U8AutoEqLPF, str);
-                    addItem("EqLPF Value", _AFMPara.S_U8EqLPF, str);
+                    tEqLPFNames = new string[] { "Auto", "Off", "1/6 IFBW", "1/20 IFBW", "1/60 IFBW", "1/200 IFBW", "1/600 IFBW", "1/2000 IFBW" };
+                    addItem("Auto EqLPF Value", _AFMPara.R_U8AutoEqLPF, tEqLPFNames);
+                    addItem("EqLPF Value", _AFMPara.S_U8EqLPF, tEqLPFNames);
                     addItem("Average State", _AFMPara.S_U8AveFlag);
                     addItem("Average Number", _AFMPara.S_U8AveNum, true);
                     addItem("Average Count", _AFMPara.S_U8Avecnt, true);
