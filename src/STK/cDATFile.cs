@@ -2130,7 +2130,7 @@ namespace Agilent.N9340B.STK
             newrow();
             addItem("Meas Parameters:", "");
 
-            string[] tEqLPFNames, str1, str2, str3, str4, str5, str6;
+            string[] tEqLPFNames, tAFMPositionNames, str2, str3, str4, str5, str6;
             switch (_DemFileType)
             {
                 case eDEMFileType.AFM:
@@ -2146,13 +2146,13 @@ namespace Agilent.N9340B.STK
                     addItem("Average Number", _AFMPara.S_U8AveNum, true);
                     addItem("Average Count", _AFMPara.S_U8Avecnt, true);
                     addItem("Result Type", _AFMPara.S_U8ResultTypeFlag, "%", "dB");
-                    str1 = new string[] { "Left", "Center", "Right" };
-                    addItem("X Ref Position", _AFMPara.S_U8XRefPosition, str1);
+                    tAFMPositionNames = new string[] { "Left", "Center", "Right" };
+                    addItem("X Ref Position", _AFMPara.S_U8XRefPosition, tAFMPositionNames);
                     addItem("X Ref Value", _AFMPara.S_FTXRefValue, "0.00");
                     addItem("X Auto Scale State", _AFMPara.S_U8XAutoScaleFlag);
                     addItem("X Scale/DIV", _AFMPara.S_FTXScaleDiv, "0.00");
                     addItem("Auto X Scale/DIV", _AFMPara.R_FTAutoXScaleDIV, "0.00");
-                    addItem("Y Ref Position", _AFMPara.S_U8YRefPosition, str1);
+                    addItem("Y Ref Position", _AFMPara.S_U8YRefPosition, tAFMPositionNames);
                     addItem("Y Ref Value", _AFMPara.S_FTYRefValue, "0.00");
                     // This AFM branch prints S_U8YAutoScaleFlag and R_FTYScaleDiv, which
                     // readDEMParaFromFile only fills in the AFSK branch.
@@ -2160,7 +2160,7 @@ namespace Agilent.N9340B.STK
                     addItem("Y Scale/DIV", _AFMPara.S_FTYScaleDiv, "0.00");
                     addItem("Auto Y Scale/DIV", _AFMPara.R_FTYScaleDiv, "0.00");
                     addItem("Y Ext Gain", _AFMPara.S_FTExtGain, "0.00");
-                    addItem("Detector", _AFMPara.S_U8Detector, str1);
+                    addItem("Detector", _AFMPara.S_U8Detector, tAFMPositionNames);
                     addItem("Peak Hold State", _AFMPara.S_U8PeakHoldFlag);
                     addItem("Sweep State", _AFMPara.S_U8SingContFlag, "Single", "Cont");
                     addItem("Auto Carrier Frequency State", _AFMPara.S_U8AutoCarrFreqFlag);
