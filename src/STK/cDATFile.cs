@@ -2130,7 +2130,7 @@ namespace Agilent.N9340B.STK
             newrow();
             addItem("Meas Parameters:", "");
 
-            string[] tEqLPFNames, tAFMPositionNames, str2, str3, str4, str5, str6;
+            string[] tEqLPFNames, tAFMPositionNames, tFilterNames, str3, str4, str5, str6;
             switch (_DemFileType)
             {
                 case eDEMFileType.AFM:
@@ -2178,9 +2178,9 @@ namespace Agilent.N9340B.STK
                 case eDEMFileType.AFSK_SYMBOL:
                 case eDEMFileType.AFSK_EYE:
                     newrow();
-                    str2 = new string[] { "Off", "Root Nyquist", "Nyquist", "Gaussian" };
-                    addItem("Meas Filter", _AFSKPara.S_U8MeasFilter, str2);
-                    addItem("Ref Filter", _AFSKPara.S_U8RefFilter, str2);
+                    tFilterNames = new string[] { "Off", "Root Nyquist", "Nyquist", "Gaussian" };
+                    addItem("Meas Filter", _AFSKPara.S_U8MeasFilter, tFilterNames);
+                    addItem("Ref Filter", _AFSKPara.S_U8RefFilter, tFilterNames);
                     addItem("Filter Symbols", _AFSKPara.S_U8FiltSymbol, true);
                     addItem("Average State", _AFSKPara.S_U8AveFlag);
                     addItem("Average Number", _AFSKPara.S_U8AveNum, true);
