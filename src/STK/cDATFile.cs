@@ -2130,7 +2130,7 @@ namespace Agilent.N9340B.STK
             newrow();
             addItem("Meas Parameters:", "");
 
-            string[] tEqLPFNames, tAFMPositionNames, tFilterNames, str3, str4, str5, str6;
+            string[] tEqLPFNames, tAFMPositionNames, tFilterNames, tXPositionNames, str4, str5, str6;
             switch (_DemFileType)
             {
                 case eDEMFileType.AFM:
@@ -2186,8 +2186,8 @@ namespace Agilent.N9340B.STK
                     addItem("Average Number", _AFSKPara.S_U8AveNum, true);
                     addItem("Average Count", _AFSKPara.S_U8Avecnt, true);
                     addItem("X Auto Scale", _AFSKPara.S_U8XAutoScaleFlag);
-                    str3 = new string[] { "Left", "Center", "Right" };
-                    addItem("X Ref Position", _AFSKPara.S_U8XRefPosition, str3);
+                    tXPositionNames = new string[] { "Left", "Center", "Right" };
+                    addItem("X Ref Position", _AFSKPara.S_U8XRefPosition, tXPositionNames);
                     addItem("X Ref Value", _AFSKPara.S_FTXRefValue, "0");
                     addItem("X Scale/DIV", _AFSKPara.S_FTXScaleDiv, "0");
                     addItem("Y Auto Scale", _AFSKPara.S_U8YAutoScaleFlag);
