@@ -2130,7 +2130,7 @@ namespace Agilent.N9340B.STK
             newrow();
             addItem("Meas Parameters:", "");
 
-            string[] tEqLPFNames, tAFMPositionNames, tFilterNames, tXPositionNames, str4, str5, str6;
+            string[] tEqLPFNames, tAFMPositionNames, tFilterNames, tXPositionNames, tYPositionNames, str5, str6;
             switch (_DemFileType)
             {
                 case eDEMFileType.AFM:
@@ -2191,8 +2191,8 @@ namespace Agilent.N9340B.STK
                     addItem("X Ref Value", _AFSKPara.S_FTXRefValue, "0");
                     addItem("X Scale/DIV", _AFSKPara.S_FTXScaleDiv, "0");
                     addItem("Y Auto Scale", _AFSKPara.S_U8YAutoScaleFlag);
-                    str4 = new string[] { "Top", "Center", "Bottom" };
-                    addItem("Y Ref Position", _AFSKPara.S_U8YRefPosition, str4);
+                    tYPositionNames = new string[] { "Top", "Center", "Bottom" };
+                    addItem("Y Ref Position", _AFSKPara.S_U8YRefPosition, tYPositionNames);
                     addItem("Y Ref Value", _AFSKPara.S_FTYRefValue, "0.00");
                     addItem("Y Scale/DIV", _AFSKPara.S_FTYScaleDiv, "0");
                     addItem("Auto Y Scale/DIV", _AFSKPara.R_FTYScaleDiv, "0");
