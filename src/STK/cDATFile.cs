@@ -2130,7 +2130,7 @@ namespace Agilent.N9340B.STK
             newrow();
             addItem("Meas Parameters:", "");
 
-            string[] tEqLPFNames, tAFMPositionNames, tFilterNames, tXPositionNames, tYPositionNames, str5, str6;
+            string[] tEqLPFNames, tAFMPositionNames, tFilterNames, tXPositionNames, tYPositionNames, tTriggerNames, str6;
             switch (_DemFileType)
             {
                 case eDEMFileType.AFM:
@@ -2199,8 +2199,8 @@ namespace Agilent.N9340B.STK
                     addItem("Ext Gain", _AFSKPara.S_FTExtGain, "0.00");
                     addItem("Sweep State", _AFSKPara.S_U8SingContFlag, "Single", "Continuous");
                     addItem("Auto Carrier Frequency", _AFSKPara.S_U8AutoCarrFreqFlag);
-                    str5 = new string[] { "Free Run", "RF Trigger", "EXT Trigger" };
-                    addItem("Trigger", _AFSKPara.S_U8TriggerFlag, str5);
+                    tTriggerNames = new string[] { "Free Run", "RF Trigger", "EXT Trigger" };
+                    addItem("Trigger", _AFSKPara.S_U8TriggerFlag, tTriggerNames);
                     addItem("Trigger Delay State", _AFSKPara.S_U8TrigDelayFlag);
                     addItem("EXT Trigger Slope", _AFSKPara.S_U8TrigSlop, "Rise", "Fall");
                     addItem("RF Trigger Level", _AFSKPara.S_FTTrigLevel, "0.00");
