@@ -2130,7 +2130,7 @@ namespace Agilent.N9340B.STK
             newrow();
             addItem("Meas Parameters:", "");
 
-            string[] tEqLPFNames, tAFMPositionNames, tFilterNames, tXPositionNames, tYPositionNames, tTriggerNames, str6;
+            string[] tEqLPFNames, tAFMPositionNames, tFilterNames, tXPositionNames, tYPositionNames, tTriggerNames, tViewTypeNames;
             switch (_DemFileType)
             {
                 case eDEMFileType.AFM:
@@ -2205,8 +2205,8 @@ namespace Agilent.N9340B.STK
                     addItem("EXT Trigger Slope", _AFSKPara.S_U8TrigSlop, "Rise", "Fall");
                     addItem("RF Trigger Level", _AFSKPara.S_FTTrigLevel, "0.00");
                     addItem("Trigger Delay Value", _AFSKPara.S_FTTrigDelay, "0.000000000");
-                    str6 = new string[] { "Symbol", "Waveform", "ASK Error", "Eye Diagram" };
-                    addItem("View Type", _AFSKPara.S_U8ViewDispFlag, str6);
+                    tViewTypeNames = new string[] { "Symbol", "Waveform", "ASK Error", "Eye Diagram" };
+                    addItem("View Type", _AFSKPara.S_U8ViewDispFlag, tViewTypeNames);
                     addItem("Meas Length", _AFSKPara.S_U16MeasLength);
                     addItem("Symbol Rate", _AFSKPara.S_FTSymbolRate, "0");
                     addItem("Alpha/Bbt", _AFSKPara.S_FTAlphaBbT, "0.000");
