@@ -2599,16 +2599,16 @@ namespace Agilent.N9340B.STK
                 sw.Write("Exported from N9340 Limit File\r\n");
                 sw.Write("[HEADER]\r\n");
                 sw.Write("Delimiter=TAB\r\n");
-                string FF = "";
+                string tXFormat = "";
                 if (_N9340LimPara.XType == 1)
                 {
                     sw.Write("Time Unit=usec\r\n");
-                    FF = "0";
+                    tXFormat = "0";
                 }
                 else
                 {
                     sw.Write("Frequency Unit=MHz\r\n");
-                    FF = "0.000000";
+                    tXFormat = "0.000000";
                 }
                 sw.Write("Limit Line Name=\r\n");
                 sw.Write("Amplitude Unit=dBm\r\n");
@@ -2663,9 +2663,9 @@ namespace Agilent.N9340B.STK
                         xx *= 1000000;
                         yy *= 1000000;
                     }
-                    string str = xx.ToString(FF) + "\t" +
+                    string str = xx.ToString(tXFormat) + "\t" +
                         ((MSKPoint)_N9340LimPara.MSKPointList[i])._Amplitude.ToString("0.00") + "\t" +
-                        yy.ToString(FF) + "\t" +
+                        yy.ToString(tXFormat) + "\t" +
                         ((MSKPoint)_N9340LimPara.MSKPointList[i + 1])._Amplitude.ToString("0.00") + "\r\n";
                     sw.Write(str);
                 }
