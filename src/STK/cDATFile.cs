@@ -2645,7 +2645,7 @@ namespace Agilent.N9340B.STK
                 // In relative frequency mode, x is written as an offset from the middle of the
                 // start/stop range. Example: start 900 and stop 1100 MHz put a point at 950 MHz at
                 // -50.
-                double F = (_N9340LimPara.StartF + _N9340LimPara.StopF) / 2.0;
+                double tMidFreq = (_N9340LimPara.StartF + _N9340LimPara.StopF) / 2.0;
 
                 for (int i = 0; i < _N9340LimPara.MSKPointList.Count - 1; i++)
                 {
@@ -2653,8 +2653,8 @@ namespace Agilent.N9340B.STK
                     double yy = ((MSKPoint)_N9340LimPara.MSKPointList[i + 1])._Frequency;
                     if ((_N9340LimPara.XMode == 1) && (_N9340LimPara.XType == 0))
                     {
-                        xx -= F;
-                        yy -= F;
+                        xx -= tMidFreq;
+                        yy -= tMidFreq;
                     }
                     // Time-domain x values are written multiplied by 1e6, to match the "usec" unit
                     // in the header.
