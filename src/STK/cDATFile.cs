@@ -2649,21 +2649,21 @@ namespace Agilent.N9340B.STK
 
                 for (int i = 0; i < _N9340LimPara.MSKPointList.Count - 1; i++)
                 {
-                    double xx = ((MSKPoint)_N9340LimPara.MSKPointList[i])._Frequency;
+                    double tX1 = ((MSKPoint)_N9340LimPara.MSKPointList[i])._Frequency;
                     double tX2 = ((MSKPoint)_N9340LimPara.MSKPointList[i + 1])._Frequency;
                     if ((_N9340LimPara.XMode == 1) && (_N9340LimPara.XType == 0))
                     {
-                        xx -= tMidFreq;
+                        tX1 -= tMidFreq;
                         tX2 -= tMidFreq;
                     }
                     // Time-domain x values are written multiplied by 1e6, to match the "usec" unit
                     // in the header.
                     if (_N9340LimPara.XType == 1)
                     {
-                        xx *= 1000000;
+                        tX1 *= 1000000;
                         tX2 *= 1000000;
                     }
-                    string str = xx.ToString(tXFormat) + "\t" +
+                    string str = tX1.ToString(tXFormat) + "\t" +
                         ((MSKPoint)_N9340LimPara.MSKPointList[i])._Amplitude.ToString("0.00") + "\t" +
                         tX2.ToString(tXFormat) + "\t" +
                         ((MSKPoint)_N9340LimPara.MSKPointList[i + 1])._Amplitude.ToString("0.00") + "\r\n";
