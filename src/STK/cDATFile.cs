@@ -2837,9 +2837,9 @@ namespace Agilent.N9340B.STK
                 Rect.Height = 351;
                 for (int i = 0; i < _N9340LimPara.MSKPointList.Count; i++)
                 {
-                    double fff = ((MSKPoint)_N9340LimPara.MSKPointList[i])._Frequency;
+                    double tFrequency = ((MSKPoint)_N9340LimPara.MSKPointList[i])._Frequency;
                     double ampt = ((MSKPoint)_N9340LimPara.MSKPointList[i])._Amplitude;
-                    ((MSKPoint)_N9340LimPara.MSKPointList[i])._Point.X = (int)(Rect.Width * (fff - _N9340LimPara.StartF) / (_N9340LimPara.StopF - _N9340LimPara.StartF));
+                    ((MSKPoint)_N9340LimPara.MSKPointList[i])._Point.X = (int)(Rect.Width * (tFrequency - _N9340LimPara.StartF) / (_N9340LimPara.StopF - _N9340LimPara.StartF));
                     if (_N9340LimPara.ScaleType == 0)
                     {
                         ((MSKPoint)_N9340LimPara.MSKPointList[i])._Point.Y = (int)(Rect.Height * (ampt - _N9340LimPara.RefLev) / (-(_N9340LimPara.ScaleDiv * 10.0)));
