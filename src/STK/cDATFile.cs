@@ -59,7 +59,7 @@ namespace Agilent.N9340B.STK
         /// decides how many rows are filled.
         /// </summary>
         byte[,] _EyeData = new byte[_EYEMAXTRACENUM, _EYEMAXPOINTNUM];
-        int _intcount;
+        int _EyeTraceCount;
         double[] _PowPointBuf = new double[_POWPOINTBUFSIZE];
         double[] _PowTimeBuf = new double[_POWPOINTBUFSIZE];
 
@@ -841,8 +841,8 @@ namespace Agilent.N9340B.STK
                     // The eye data begins with a 32-bit total byte count that sets the number of
                     // traces read.
                     int totBytes = tBR.ReadInt32();
-                    _intcount = totBytes / _EYEMAXPOINTNUM;
-                    for (int j = 0; j < _intcount; j++)
+                    _EyeTraceCount = totBytes / _EYEMAXPOINTNUM;
+                    for (int j = 0; j < _EyeTraceCount; j++)
                     {
                         for (int k = 0; k < _EYEMAXPOINTNUM; k++)
                         {
