@@ -104,7 +104,7 @@ namespace Agilent.N9340B.STK
         public bool ReadDataFromFile(String tFilePath, eFileType _fileType)
         {
             BinaryReader tBR = null;
-            String[] tstr;
+            String[] tPathParts;
             try
             {
                 // FileShare.None opens the file exclusively. Opening fails if another process
@@ -112,7 +112,7 @@ namespace Agilent.N9340B.STK
                 tBR = new BinaryReader(new FileStream(tFilePath, FileMode.Open, FileAccess.Read, FileShare.None));
                 // Only the text after the last dot is compared. A path with no dot yields the
                 // whole path as the "extension", which falls through to the AFSK branch.
-                tstr = tFilePath.ToUpper().Split('.');
+                tPathParts = tFilePath.ToUpper().Split('.');
                 OriginalFileName = tFilePath;
 
                 if (_fileType == eFileType.SEM)
@@ -123,7 +123,7 @@ namespace Agilent.N9340B.STK
                 {
                     // AMD and FMD share the AFM parameter block. Every other DEM extension is read
                     // as an AFSK block.
-                    if (tstr[tstr.Length - 1] == "AMD" || tstr[tstr.Length - 1] == "FMD")
+                    if (tPathParts[tPathParts.Length - 1] == "AMD" || tPathParts[tPathParts.Length - 1] == "FMD")
                     {
                         readDEMParaFromFile(eDEMFileType.AFM, tBR);
                     }
@@ -153,7 +153,7 @@ namespace Agilent.N9340B.STK
                 {
                     // An extension not listed here leaves _DemFileType and the modulation type as
                     // they were. readDEMDataFromFile then uses that earlier value.
-                    switch (tstr[tstr.Length - 1])
+                    switch (tPathParts[tPathParts.Length - 1])
                     {
                         case "AMD":
                             _AFMType = eAFMType.AM;
