@@ -993,8 +993,8 @@ namespace Agilent.N9340B.STK
 		private static eFileType getFileType(string tfileName)
 		{
 			eFileType tFileType=eFileType.DAT;
-			string [] Fname=tfileName.Split('.');
-			switch (Fname[Fname.Length-1].ToUpper())
+			string [] tNameParts=tfileName.Split('.');
+			switch (tNameParts[tNameParts.Length-1].ToUpper())
 			{
 				case "DAT":
 					tFileType=eFileType.DAT;
