@@ -11,9 +11,9 @@ namespace Agilent.N9340B.STK
         /// Indexes 0 to 5 are marker 1 and 6 to 11 are marker 2; AssignRegion and AdjustMarker both
         /// depend on this order.
         /// </summary>
-        private cMonitorLable[] _Labels = new cMonitorLable[12];
+        private cMonitorLable[] _Labels = new cMonitorLable[LABEL_NUM];
         private cInstrumentPara _SpePara;
-        private cSPEMarker[] _MarkersData = new cSPEMarker[2];
+        private cSPEMarker[] _MarkersData = new cSPEMarker[MARKER_NUM];
         private Rectangle _MarkerRect = new Rectangle(0,0,0,0);
         public cSpecMonitorMarkerView(ref cInstrumentPara tSpePara, ref cSPEMarker[] tMarkersData)
         {
