@@ -822,7 +822,7 @@ namespace Agilent.N9340B.STK
         private void AdjustGraphPara()
         {
             // All views show all traces and markers and hide all 42 labels.
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < GRAPH_NUM; i++)
             {
                 for (int j = 0; j < _TRACEN_NUM; j++)
                 {
@@ -1408,7 +1408,7 @@ namespace Agilent.N9340B.STK
                 // enabled markers count up with the frames added below.
                 _SpectrogramPara.frameCount = 0;
                 _SpectrogramPara.frame.Clear();
-                for (int i = 0; i < 2; i++)
+                for (int i = 0; i < _MARKER_NUM; i++)
                 {
                     _Markers[i].frameNum = -1;
                 }
@@ -1425,7 +1425,7 @@ namespace Agilent.N9340B.STK
                     _SpectrogramPara.frameCount++;
                     _SpectrogramPara.frame.Add(tFrame);
 
-                    for (int j = 0; j < 2; j++)
+                    for (int j = 0; j < _MARKER_NUM; j++)
                     {
                         if (1 == _Markers[j].stateFlag)
                         {
@@ -1516,7 +1516,7 @@ namespace Agilent.N9340B.STK
 
             _Graphs[0].LastDispFrameIndex = _SpectrogramPara.frameCount - 1;
 
-            for (int j = 0; j < 2; j++)
+            for (int j = 0; j < _MARKER_NUM; j++)
             {
                 if (1 == _Markers[j].stateFlag)
                 {
@@ -2230,7 +2230,7 @@ namespace Agilent.N9340B.STK
             this._SpectrogramPara.frameCount = 0;
             this._SpectrogramPara.frame.Clear();
 
-            for (int j = 0; j < 2; j++)
+            for (int j = 0; j < _MARKER_NUM; j++)
             {
                 this._Markers[j].frameNum = -1;
             }
