@@ -1064,7 +1064,7 @@ namespace Agilent.N9340B.STK
                     _SpectrogramPara.frame.Add(tFrame);
                 }
                 // Only trace 0's average count is taken from the file.
-                _Traces[0]._AVGConut = (uint)_SpectrogramPara.averageCount;
+                _Traces[0]._AVGConut = _SpectrogramPara.averageCount;
                 _SR.Close();
             }
             catch
