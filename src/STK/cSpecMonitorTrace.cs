@@ -505,7 +505,7 @@ namespace Agilent.N9340B.STK
                                 }
                                 for (int X = 0; X < 11; X++)
                                 {
-                                    double tTemp = (double)(tStFrequ + X * tTempdiv);
+                                    double tTemp = tStFrequ + X * tTempdiv;
                                     tStrTemp = tTemp.ToString(format) + unit;
                                     // Shifts the label left by about half its length at 8 pixels
                                     // per character, so it is roughly centred on its division.
