@@ -202,7 +202,7 @@ namespace Agilent.N9340B.STK
                     {
                         // A page moves by one whole screen height, and is clamped at the same
                         // lower limit as a single step.
-                        _LastDispFrameIndex = _LastDispFrameIndex -= dispFrameCount;
+                        _LastDispFrameIndex -= dispFrameCount;
                         if (_LastDispFrameIndex < dispFrameCount - 1)
                         {
                             _LastDispFrameIndex = dispFrameCount - 1;
@@ -211,7 +211,7 @@ namespace Agilent.N9340B.STK
                     break;
                 case eSpecView.PageDown:
                     // Paging down is clamped to the last recorded frame.
-                    _LastDispFrameIndex = _LastDispFrameIndex += dispFrameCount;
+                    _LastDispFrameIndex += dispFrameCount;
                     if (_LastDispFrameIndex > _Spectrogram.frameCount - 1)
                     {
                         _LastDispFrameIndex = _Spectrogram.frameCount - 1;
