@@ -238,11 +238,10 @@ namespace Agilent.N9340B.STK
         {
             float verFactor, horFactor;
             int currentIndex;
-            object obj = _FrameLock;
             verFactor = _SpecRect.Width / (float)(461);
             try
             {
-                if (!Monitor.TryEnter(obj, 1000))
+                if (!Monitor.TryEnter(_FrameLock, 1000))
                 {
                     MessageBox.Show("asdf1", "ooooooo11");
                     return;
@@ -317,12 +316,12 @@ namespace Agilent.N9340B.STK
                     }
                 }
 
-                Monitor.Exit(obj);
+                Monitor.Exit(_FrameLock);
                 
             }
             catch
             {
-                Monitor.Exit(obj);
+                Monitor.Exit(_FrameLock);
             }
         }
         /// <summary>
@@ -358,8 +357,7 @@ namespace Agilent.N9340B.STK
             {
                 return true;
             }
-            object obj = _FrameLock;
-            if (!Monitor.TryEnter(obj, 1000))
+            if (!Monitor.TryEnter(_FrameLock, 1000))
             {
                 MessageBox.Show("asdf", "ooooooo");
                 return false;
@@ -377,7 +375,7 @@ namespace Agilent.N9340B.STK
                     {
                         bm.UnlockBits(bmpData);
                         bm.Dispose();
-                        Monitor.Exit(obj);
+                        Monitor.Exit(_FrameLock);
                         return true;
                     }
                     int stride = bmpData.Stride;
@@ -409,7 +407,7 @@ namespace Agilent.N9340B.STK
                     if (bmpData != null)
                         bm.UnlockBits(bmpData);
                     bm.Dispose();
-                    Monitor.Exit(obj);
+                    Monitor.Exit(_FrameLock);
                     return false;
                 }
             }
@@ -520,11 +518,11 @@ namespace Agilent.N9340B.STK
             }
             catch
             {
-                Monitor.Exit(obj);
+                Monitor.Exit(_FrameLock);
                 return false;
             }
             #endregion
-            Monitor.Exit(obj);
+            Monitor.Exit(_FrameLock);
             return true;
         }
     }
