@@ -236,7 +236,7 @@ namespace Agilent.N9340B.STK
         }
         private void getDispFrame()
         {
-            float verFactor, horFactor;
+            float verFactor, pointLevel;
             int currentIndex;
             verFactor = _SpecRect.Width / (float)(461);
             try
@@ -266,13 +266,13 @@ namespace Agilent.N9340B.STK
                         // points. With a width of 922, verFactor is 2, so columns 0 and 1 both
                         // read point 0. The measValue array of each frame must hold at least 461
                         // points.
-                        horFactor = ((cSPEFramePara)_Spectrogram.frame[j]).measValue[(int)(dispX / verFactor)];
+                        pointLevel = ((cSPEFramePara)_Spectrogram.frame[j]).measValue[(int)(dispX / verFactor)];
                         // Maps a level between _BotdBm and _TopdBm onto colour index 99..0, so the
                         // top of the range gets index 0 and the bottom gets 99. With a top of 0
                         // dBm and a bottom of -100 dBm, -25 dBm gives 99 - 75 = 24. Values outside
                         // the range are clamped below, so the index always stays within the
                         // 100-entry _ColorTable.
-                        currentIndex = 99 - (int)(100 * (horFactor - _BotdBm) / (_TopdBm - _BotdBm));
+                        currentIndex = 99 - (int)(100 * (pointLevel - _BotdBm) / (_TopdBm - _BotdBm));
                         if (currentIndex < 0)
                         {
                             currentIndex = 0;
