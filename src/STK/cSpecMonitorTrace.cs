@@ -236,9 +236,9 @@ namespace Agilent.N9340B.STK
         }
         private void getDispFrame()
         {
-            float verFactor, pointLevel;
+            float pixelsPerPoint, pointLevel;
             int currentIndex;
-            verFactor = _SpecRect.Width / (float)(461);
+            pixelsPerPoint = _SpecRect.Width / (float)(461);
             try
             {
                 if (!Monitor.TryEnter(_FrameLock, 1000))
@@ -262,11 +262,11 @@ namespace Agilent.N9340B.STK
                     {
                         tFrame[dispX].PointPos.X = dispX + _SpecRect.X;
                         tFrame[dispX].PointPos.Y = _SpecRect.Y + _SpecRect.Height - i - 1;
-                        // dispX / verFactor turns a screen column into one of the 461 measurement
-                        // points. With a width of 922, verFactor is 2, so columns 0 and 1 both
+                        // dispX / pixelsPerPoint turns a screen column into one of the 461 measurement
+                        // points. With a width of 922, pixelsPerPoint is 2, so columns 0 and 1 both
                         // read point 0. The measValue array of each frame must hold at least 461
                         // points.
-                        pointLevel = ((cSPEFramePara)_Spectrogram.frame[j]).measValue[(int)(dispX / verFactor)];
+                        pointLevel = ((cSPEFramePara)_Spectrogram.frame[j]).measValue[(int)(dispX / pixelsPerPoint)];
                         // Maps a level between _BotdBm and _TopdBm onto colour index 99..0, so the
                         // top of the range gets index 0 and the bottom gets 99. With a top of 0
                         // dBm and a bottom of -100 dBm, -25 dBm gives 99 - 75 = 24. Values outside
@@ -295,9 +295,9 @@ namespace Agilent.N9340B.STK
                             for (int pointN = 0; pointN < 461; pointN++)
                             {
                                 // The 461 trace points are spread across the width using the same
-                                // verFactor as the waterfall, with the trace rectangle's X as the
+                                // pixelsPerPoint as the waterfall, with the trace rectangle's X as the
                                 // offset.
-                                _TracePoint[traceN, pointN].X = (int)(verFactor * pointN) + _TraceRect.X;
+                                _TracePoint[traceN, pointN].X = (int)(pixelsPerPoint * pointN) + _TraceRect.X;
                                 // Linear mapping where _TopdBm lands on _TraceRect.Y and _BotdBm
                                 // lands on _TraceRect.Y + Height. The result is then clamped to
                                 // the rows of the trace rectangle.
