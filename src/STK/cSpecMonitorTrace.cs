@@ -452,11 +452,11 @@ namespace Agilent.N9340B.STK
                                         // Non-linear scale: the 100 dB below the top is split into
                                         // 10 equal voltage steps, and each step is converted back
                                         // to dBm.
-                                        double huixingUnitTop = CDATACOVER.ConverUnitValue(_TopdBm, EDATAUNIT.dBm, EDATAUNIT.V);
+                                        double vTop = CDATACOVER.ConverUnitValue(_TopdBm, EDATAUNIT.dBm, EDATAUNIT.V);
                                         double huixingUnitBottom = CDATACOVER.ConverUnitValue(_TopdBm - 100, EDATAUNIT.dBm, EDATAUNIT.V);
 
-                                        double vStep = (huixingUnitTop - huixingUnitBottom) / 10;
-                                        tTemp = huixingUnitTop - X * vStep;
+                                        double vStep = (vTop - huixingUnitBottom) / 10;
+                                        tTemp = vTop - X * vStep;
                                         tTemp = CDATACOVER.ConverUnitValue(tTemp, EDATAUNIT.V, EDATAUNIT.dBm);
                                     } 
                                     // The label value passes through ReturnPSDValue before it is
