@@ -453,9 +453,9 @@ namespace Agilent.N9340B.STK
                                         // 10 equal voltage steps, and each step is converted back
                                         // to dBm.
                                         double vTop = CDATACOVER.ConverUnitValue(_TopdBm, EDATAUNIT.dBm, EDATAUNIT.V);
-                                        double huixingUnitBottom = CDATACOVER.ConverUnitValue(_TopdBm - 100, EDATAUNIT.dBm, EDATAUNIT.V);
+                                        double vBottom = CDATACOVER.ConverUnitValue(_TopdBm - 100, EDATAUNIT.dBm, EDATAUNIT.V);
 
-                                        double vStep = (vTop - huixingUnitBottom) / 10;
+                                        double vStep = (vTop - vBottom) / 10;
                                         tTemp = vTop - X * vStep;
                                         tTemp = CDATACOVER.ConverUnitValue(tTemp, EDATAUNIT.V, EDATAUNIT.dBm);
                                     } 
