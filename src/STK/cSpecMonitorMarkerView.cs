@@ -236,13 +236,13 @@ namespace Agilent.N9340B.STK
                     }
                 }
 
-                Pen solidPen = new Pen(Color.FromArgb(50, 50, 50));
-                solidPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
-                tCanvas.DrawRectangle(solidPen,_MarkerRect);
+                Pen dashPen = new Pen(Color.FromArgb(50, 50, 50));
+                dashPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dash;
+                tCanvas.DrawRectangle(dashPen,_MarkerRect);
                 // The divider sits at Height / 2, which matches the row split used in
                 // AssignRegion.
-                tCanvas.DrawLine(solidPen, new Point(_MarkerRect.Left, _MarkerRect.Top+_MarkerRect.Height/2), new Point(_MarkerRect.Right, _MarkerRect.Top + _MarkerRect.Height / 2));
-                solidPen.Dispose();
+                tCanvas.DrawLine(dashPen, new Point(_MarkerRect.Left, _MarkerRect.Top+_MarkerRect.Height/2), new Point(_MarkerRect.Right, _MarkerRect.Top + _MarkerRect.Height / 2));
+                dashPen.Dispose();
 
 
 
