@@ -234,9 +234,9 @@ namespace Agilent.N9340B.STK
                 // the span stays correct for linear units too.
                 double tTopdBm = CDATACOVER.ConverUnitValue(_topValue, _SpePara.CYUnit, EDATAUNIT.dBm);
                 // Example: ref 0 dBm with flag_Scale 3 gives bottom -100 dBm and half -50 dBm.
-                double ctmp = tTopdBm - 10 * (_SpePara.flag_Scale * _SpePara.flag_Scale + 1);
-                _BottomValue = CDATACOVER.ConverUnitValue(ctmp, EDATAUNIT.dBm, _SpePara.CYUnit);
-                _halfValue = CDATACOVER.ConverUnitValue((tTopdBm + ctmp) / 2, EDATAUNIT.dBm, _SpePara.CYUnit);
+                double tBottomdBm = tTopdBm - 10 * (_SpePara.flag_Scale * _SpePara.flag_Scale + 1);
+                _BottomValue = CDATACOVER.ConverUnitValue(tBottomdBm, EDATAUNIT.dBm, _SpePara.CYUnit);
+                _halfValue = CDATACOVER.ConverUnitValue((tTopdBm + tBottomdBm) / 2, EDATAUNIT.dBm, _SpePara.CYUnit);
 
                 // AdjustPara reads _SpePara, so it must run after the assignment above.
                 AdjustPara();
