@@ -1968,11 +1968,11 @@ namespace Agilent.N9340B.STK
                 // The reply is semicolon-separated: frame counter; run state; interval flag;
                 // interval; detector; average flag; average count. A short or malformed reply is
                 // ignored by the catch, and earlier fields keep their new values.
-                string[] strArray = tResult.Split(';');
+                string[] tFields = tResult.Split(';');
                 // This counter gates trace-data decoding in ThreadComm. Only a changed value lets
                 // a new frame be added.
-                _readFrameCount = Convert.ToInt32(strArray[0]);
-                if (strArray[1] == "PAUS")
+                _readFrameCount = Convert.ToInt32(tFields[0]);
+                if (tFields[1] == "PAUS")
                 {
                     _SpectrogramPara.runningLFlag = 1;
                 }
@@ -1981,11 +1981,11 @@ namespace Agilent.N9340B.STK
                     _SpectrogramPara.runningLFlag = 0;
                 }
 
-                _SpectrogramPara.UGIntervalFlag = Convert.ToByte(strArray[2]);
-                _SpectrogramPara.UGInterval = Convert.ToDouble(strArray[3], System.Globalization.CultureInfo.InvariantCulture);
+                _SpectrogramPara.UGIntervalFlag = Convert.ToByte(tFields[2]);
+                _SpectrogramPara.UGInterval = Convert.ToDouble(tFields[3], System.Globalization.CultureInfo.InvariantCulture);
 
                 // An unrecognised detector keyword leaves the previous detector type unchanged.
-                switch (strArray[4])
+                switch (tFields[4])
                 {
                     case "NORM":
                         _SpectrogramPara.detectorType = 0;
@@ -2004,8 +2004,8 @@ namespace Agilent.N9340B.STK
                         break;
                 }
 
-                _SpectrogramPara.averageFlag = Convert.ToByte(strArray[5]);
-                _SpectrogramPara.averageNum = Convert.ToUInt16(strArray[6]);
+                _SpectrogramPara.averageFlag = Convert.ToByte(tFields[5]);
+                _SpectrogramPara.averageNum = Convert.ToUInt16(tFields[6]);
             }
             catch
             {
