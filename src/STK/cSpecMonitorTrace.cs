@@ -443,13 +443,13 @@ namespace Agilent.N9340B.STK
                                     double tTemp;
                                     if (_SpePara.flag_ScaleType == 0)
                                     {
-                                        // Linear scale: label X lies X divisions of (flag_Scale² +
+                                        // Log scale: label X lies X divisions of (flag_Scale² +
                                         // 1) dB below the top.
                                         tTemp = _TopdBm - X * (_SpePara.flag_Scale * _SpePara.flag_Scale + 1);
                                     }
                                     else
                                     {
-                                        // Non-linear scale: the 100 dB below the top is split into
+                                        // Linear scale: the 100 dB below the top is split into
                                         // 10 equal voltage steps, and each step is converted back
                                         // to dBm.
                                         double vTop = CDATACOVER.ConverUnitValue(_TopdBm, EDATAUNIT.dBm, EDATAUNIT.V);
