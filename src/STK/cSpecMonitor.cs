@@ -38,8 +38,8 @@ namespace Agilent.N9340B.STK
 
         private CARRAYQUEUE _SCPIQueue = new CARRAYQUEUE();   //SCPI Queue
 
-        private cTraceDatas[] _Traces = new cTraceDatas[GRAPH_NUM];   //trace data
-        private cTracePara[] _TrcPara = new cTracePara[GRAPH_NUM];    //trace parameter
+        private cTraceDatas[] _Traces = new cTraceDatas[_TRACEN_NUM];   //trace data
+        private cTracePara[] _TrcPara = new cTracePara[_TRACEN_NUM];    //trace parameter
 
         private cSPEMarker[] _Markers = new cSPEMarker[_MARKER_NUM];  //marker information
 
@@ -1829,7 +1829,7 @@ namespace Agilent.N9340B.STK
             tMarkers = _Markers;
             tSpectrogram = _SpectrogramPara;
 
-            for (int i = 0; i < GRAPH_NUM; i++)
+            for (int i = 0; i < _TRACEN_NUM; i++)
             {
                 _TrcPara[i] = new cTracePara();
                 _TrcPara[i]._TraceMode = 4;
