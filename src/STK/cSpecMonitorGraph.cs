@@ -1297,7 +1297,7 @@ namespace Agilent.N9340B.STK
         /// Check Mouse Moves
         /// </summary>
         /// <param name="e">Pickup infos</param>
-        /// <see cref="cFrmSpectroMonitor"/>
+        /// <see cref="cFrmSpecMonitor"/>
         /// <remarks>If we must initiate a drag loop and we have met all other
         /// preconditions (like Areas selected even by pick-up) we can BeginDrag here.</remarks>
         public void OnMouseMove(System.Windows.Forms.MouseEventArgs e)
