@@ -889,7 +889,7 @@ namespace Agilent.N9340B.STK
         }
 
         /// <summary>
-        /// Read the *.skt format file data
+        /// Read the *.SPE format file data
         /// </summary>
         /// <param name="tFilePath">files path</param>
         private void ReadDataFromFile(string tFilePath)
