@@ -665,7 +665,7 @@ namespace Agilent.N9340B.STK
 
             byte [] buffer = new byte[SCPI._NUM_MAXFRAMELEN];
 
-            int DefCount = -1;
+            int tOffset = -1;
             Int32 ctSendDefbuflen = 0;
 
             while (true)
@@ -709,7 +709,7 @@ namespace Agilent.N9340B.STK
                     {
                         // Reply payload starts at offset 29. Case 0x04 reads from here, while 0x03
                         // resets the offset itself.
-                        DefCount = 29;
+                        tOffset = 29;
                         try
                         {
                             // The function code selects the reply layout. Codes outside 1..6 are
@@ -841,16 +841,16 @@ namespace Agilent.N9340B.STK
                                     // Point data starts at 39, with 14 bytes per point (double X,
                                     // float Y, UInt16 screen position). The reply therefore runs
                                     // to 39 + 461*14 = 6493 bytes.
-                                    DefCount = 39;
+                                    tOffset = 39;
                                     
                                     for (int i = 0; i < _DATA_NUM; i++)
                                     {
-                                        _Traces[TrcIndex]._TraceXData[i] = BitConverter.ToDouble(buffer, DefCount);
-                                        DefCount += 8;
-                                        _Traces[TrcIndex]._TraceYData[i] = BitConverter.ToSingle(buffer, DefCount);
-                                        DefCount += 4;
-                                        _Traces[TrcIndex]._TraceXY[i] = BitConverter.ToUInt16(buffer, DefCount);
-                                        DefCount += 2;
+                                        _Traces[TrcIndex]._TraceXData[i] = BitConverter.ToDouble(buffer, tOffset);
+                                        tOffset += 8;
+                                        _Traces[TrcIndex]._TraceYData[i] = BitConverter.ToSingle(buffer, tOffset);
+                                        tOffset += 4;
+                                        _Traces[TrcIndex]._TraceXY[i] = BitConverter.ToUInt16(buffer, tOffset);
+                                        tOffset += 2;
                                     }
                                     // The graphs get the trace data only after trace index 3
                                     // arrives. ThreadSCPI queues TRACe1..4 in order, so all four
@@ -868,15 +868,15 @@ namespace Agilent.N9340B.STK
                                     // sits at 29 + 4*924 = 3725.
                                     for (int j = 0; j < _TRACEN_NUM; j++)
                                     {
-                                        _Traces[j]._AVGConut = BitConverter.ToUInt16(buffer, DefCount);
-                                        DefCount += 2;
+                                        _Traces[j]._AVGConut = BitConverter.ToUInt16(buffer, tOffset);
+                                        tOffset += 2;
                                         for (int i = 0; i < _DATA_NUM; i++)
                                         {
-                                            _Traces[j]._TraceXY[i] = BitConverter.ToUInt16(buffer, DefCount);
-                                            DefCount +=2;
+                                            _Traces[j]._TraceXY[i] = BitConverter.ToUInt16(buffer, tOffset);
+                                            tOffset +=2;
                                         }
                                     }
-                                    _SpePara.flag_OL = buffer[DefCount];
+                                    _SpePara.flag_OL = buffer[tOffset];
                                     AdjustPara();
                                     AdjustTrace();
                                     break;
