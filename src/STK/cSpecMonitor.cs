@@ -1106,10 +1106,10 @@ namespace Agilent.N9340B.STK
                 obj = _SCPIQueue.Get();
                 if (null == obj)
                 {
-                    // The thread sleeps while still holding the lock, so an empty queue also makes
-                    // Pause and playback wait up to 100 ms.
-                    Thread.Sleep(100);
+                    // The lock is released before the sleep, so Pause and the auto-save can take it
+                    // while the queue is empty.
                     Monitor.Exit(tMonitorThreadComm);
+                    Thread.Sleep(100);
                     continue;  //If the SCPI empty queue , this thread to leave one next time to continue to implement
                 }
                 tSCPI = (string)obj;
